@@ -180,7 +180,7 @@ namespace MailImport
 				{
 					if (!string.IsNullOrEmpty(text))
 					{
-						result = Path.Combine(result, text);
+						result = System.IO.Path.Combine(result, text);
 					}
 				}
 			}
@@ -219,7 +219,7 @@ namespace MailImport
 							if (!string.IsNullOrEmpty(text2))
 							{
 								text = this.combinePath(text, text2);
-								fullname = text.Replace(Path.DirectorySeparatorChar.ToString(), this.GetImapClient().Delimiter.ToString());
+								fullname = text.Replace(System.IO.Path.DirectorySeparatorChar.ToString(), this.GetImapClient().Delimiter.ToString());
 								if (!string.IsNullOrEmpty(fullname) && !this.GetImapClient().ExistFolder(fullname))
 								{
 									this.GetImapClient().CreateFolder(fullname);
@@ -230,7 +230,7 @@ namespace MailImport
 						{
 						}
 					}
-					fullname = text.Replace(Path.DirectorySeparatorChar.ToString(), this.GetImapClient().Delimiter.ToString());
+					fullname = text.Replace(System.IO.Path.DirectorySeparatorChar.ToString(), this.GetImapClient().Delimiter.ToString());
 					if (this.GetImapClient().ExistFolder(fullname))
 					{
 						imapFolderInfo = this.GetImapClient().GetFolderInfo(fullname);
@@ -347,7 +347,7 @@ namespace MailImport
 					// When no save directory is set, the system temp path is used.
 					if(string.IsNullOrEmpty(GetSaveDirectory()))
 					{
-						SetSaveDirectory(Path.GetTempPath());
+						SetSaveDirectory(System.IO.Path.GetTempPath());
 					}
 					
 					if(!Directory.Exists(GetSaveDirectory()))
@@ -415,8 +415,8 @@ namespace MailImport
 					}
 					try
 					{
-						currentPath = mboxPath = current.gu();
-						string pathToImport = current.gv();
+						currentPath = mboxPath = current.GetFilePath();
+						string pathToImport = current.GetFileName();
 						currentName = pathToImport;
 						// The save directory is cleared before each archive, so temporary .eml
 						// files never carry over from one archive to the next.

@@ -615,7 +615,7 @@ namespace MailImport
             TreeIter iter;
             model.GetIter(out iter, args.Path);
 
-            Object groupname = model.GetValue(iter, 0);
+            object groupname = model.GetValue(iter, 0);
             this.selectedFile = groupname.ToString();
         }
 
@@ -683,8 +683,8 @@ namespace MailImport
             {
                 dialog.Name = StringTable.GetString64();
                 dialog.SetPosition(Gtk.WindowPosition.CenterAlways);
-                dialog.MachineId = this.machineId;
-                dialog.HardwareId = dataDirectory;
+                dialog.MachineId(this.machineId);
+                dialog.HardwareId(dataDirectory);
                 dialog.Run();
                 dialog.Destroy();
                 LoadRegistration();
@@ -763,16 +763,16 @@ namespace MailImport
         {
             if (mailboxes.Count > 0)
             {
-                using (MailImportDialog dialog = new MailImportDialog(this))
+                using (ImportDialog dialog = new ImportDialog(this))
                 {
                     dialog.Name = StringTable.GetString65();
                     dialog.SetPosition(Gtk.WindowPosition.CenterAlways);
-                    dialog.SetOutputPath(tempPath);
-                    dialog.SetMessageLimitMode(licenseStatus);
-                    dialog.SetItemList(mailboxes);
-                    dialog.SetFolderTree(fileTreeView);
+                    dialog.SetSaveDirectory(tempPath);
+                    dialog.SetFolderName(licenseStatus);
+                    dialog.SetMailItems(mailboxes);
+                    dialog.SetFolderView(fileTreeView);
                     dialog.Run();
-                    String x = dialog.GetStatusText();
+                    String x = dialog.GetLastStatus();
                     if (!String.IsNullOrEmpty(x))
                     {
                         this.statusLabel.Text = x;

@@ -1159,10 +1159,10 @@ namespace MailImport
 						{
 							break;
 						}
-				_PrivatedestinationPath=_PrivatedestinationPath2=item.gu () ;
+				_PrivatedestinationPath=_PrivatedestinationPath2=item.GetFilePath() ;
 				try
 				{
-						string tarPath= item.gv () ;
+						string tarPath= item.GetFileName() ;
 						// The first item value is opened as an mbox archive. The second value
 						// becomes the target folder path.
 						this.reader = new Aspose.Email.Storage.Mbox.MboxrdStorageReader(_PrivatedestinationPath2, true);
@@ -1186,9 +1186,8 @@ namespace MailImport
 									_ParentFolder = setDestinationFolder(boxName, StringTable.GetString3());
 									int totalitem = (int) reader.GetTotalItemsCount();
 									// Each pass reads the next message from the archive in order,
-									// so the reader's position, not ii, decides which message is
-									// imported.
-									for (int ii = 0; ii < totalitem; ii=ii+2)
+									// so ii counts the messages read, one a pass.
+									for (int ii = 0; ii < totalitem; ii++)
 									{
 										// Three things end this archive's loop: the dialog-wide
 										// isCancelled flag, the per-archive stop flag, and the

@@ -97,23 +97,23 @@ namespace MailImport {
 						string expected = StringTable.GetString3();
 						System.Xml.Linq.XDocument document = System.Xml.Linq.XDocument.Parse(response);
 						if(document != null) foreach(System.Xml.Linq.XElement item in document.Root.Elements(StringTable.GetString33())) {
-							this.Info().fk(item.Element(StringTable.GetString34()).Value.ToString());
-							this.Info().fl(item.Element(StringTable.GetString35()).Value.ToString());
-							this.Info().fm(item.Element(StringTable.GetString36()).Value.ToString());
-							this.Info().fn(item.Element(StringTable.GetString37()).Value.ToString());
-							this.Info().fo(item.Element(StringTable.GetString38()).Value.ToString());
-							this.Info().fp(item.Element(StringTable.GetString39()).Value.ToString());
-							this.Info().fq(item.Element(StringTable.GetString40()).Value.ToString());
-							this.Info().fr(item.Element(StringTable.GetString41()).Value.ToString());
-							expected = StringTable.GetString42() + this.Info().fk() + this.Info().fo() + this.Info().fp() + this.Info().fq() + StringTable.GetString42();
+							this.Info().SetMachineId(item.Element(StringTable.GetString34()).Value.ToString());
+							this.Info().SetUserName(item.Element(StringTable.GetString35()).Value.ToString());
+							this.Info().SetEmail(item.Element(StringTable.GetString36()).Value.ToString());
+							this.Info().SetCompany(item.Element(StringTable.GetString37()).Value.ToString());
+							this.Info().SetProduct(item.Element(StringTable.GetString38()).Value.ToString());
+							this.Info().SetEdition(item.Element(StringTable.GetString39()).Value.ToString());
+							this.Info().SetExpiry(item.Element(StringTable.GetString40()).Value.ToString());
+							this.Info().SetActivationKey(item.Element(StringTable.GetString41()).Value.ToString());
+							expected = StringTable.GetString42() + this.Info().GetMachineId() + this.Info().GetProduct() + this.Info().GetEdition() + this.Info().GetExpiry() + StringTable.GetString42();
 							expected = expected.ToLower();
 							expected = this.ComputeMd5(expected);
 							expected = expected.ToUpper();
-							this.Info().fs(item.Element(StringTable.GetString43()).Value.ToString());
-							this.Info().ft(license);
+							this.Info().SetStatus(item.Element(StringTable.GetString43()).Value.ToString());
+							this.Info().SetRawXml(license);
 						}
 						try {
-							if(this.Info().fs() == StringTable.GetString44() && this.Info().fr() == expected) {
+							if(this.Info().GetStatus() == StringTable.GetString44() && this.Info().GetActivationKey() == expected) {
 								try {
 									try {
 										System.IO.File.WriteAllText(System.IO.Path.Combine(this.HardwareId(), StringTable.GetString32()), license);

@@ -1,0 +1,9 @@
+namespace MailImport
+{
+	public partial class ImportDialog
+	{
+		protected virtual void Build()
+		{
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace MailImport
+{
+	public partial class MigrationDialog
+	{
+		protected virtual void Build()
+		{
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace MailImport
+{
+	public partial class RegistrationDialog
+	{
+		protected virtual void Build()
+		{
+		}
+	}
+}

@@ -1,0 +1,281 @@
+// Stand-in for the program's string table, which is not in the project and whose text is not recovered.
+// Each GetStringN() returns its own name ("GetString69"), except the values whose form a caller needs.
+using System.Runtime.CompilerServices;
+
+namespace App.Strings
+{
+	public static class StringTable
+	{
+		// The ports of the local servers that stubs/servers.sh starts.
+		internal const int ImapPort = 10143;
+		internal const int ProductPort = 18080;
+		static readonly string ProductUrl = "http://localhost:" + ProductPort + "/";
+		static readonly string[] ToolbarActions = { "GetString114", "GetString115", "GetString117", "GetString120", "GetString83", "GetString86", "GetString110", "GetString125", "GetString123" };
+
+		static string Name([CallerMemberName] string name = null) { return name; }
+
+		public static string GetString3() { return ""; }
+		public static string GetString9() { return "text"; }
+		public static string GetString14() { return "/"; }
+		public static string GetString422() { return "\\"; }
+		public static string GetString52() { return "x2"; }
+		public static string GetString488() { return "X"; }
+		public static string GetString55() { return "*"; }
+		public static string GetString131() {
+			string items = "";
+			foreach (string action in ToolbarActions) items += "<toolitem name='" + action + "' action='" + action + "'/>";
+			return "<ui><toolbar name='GetString133'>" + items + "</toolbar></ui>";
+		}
+		public static string GetString132() { return "/GetString133"; }
+		public static string GetString609() { return "localhost"; }
+		public static string GetString600() { return ImapPort.ToString(); }
+		public static string GetString550() { return "http://localhost:" + ImapPort + "/" + Name(); }
+		public static string GetString19() { return ProductUrl + Name(); }
+		public static string GetString647() { return ProductUrl + Name(); }
+		public static string GetString614() { return ProductUrl + Name(); }
+		public static string GetString0() { return Name(); }
+		public static string GetString1() { return Name(); }
+		public static string GetString2() { return Name(); }
+		public static string GetString4() { return Name(); }
+		public static string GetString5() { return Name(); }
+		public static string GetString6() { return Name(); }
+		public static string GetString7() { return Name(); }
+		public static string GetString8() { return Name(); }
+		public static string GetString10() { return Name(); }
+		public static string GetString11() { return Name(); }
+		public static string GetString12() { return Name(); }
+		public static string GetString13() { return Name(); }
+		public static string GetString15() { return Name(); }
+		public static string GetString16() { return Name(); }
+		public static string GetString17() { return Name(); }
+		public static string GetString18() { return Name(); }
+		public static string GetString20() { return Name(); }
+		public static string GetString21() { return Name(); }
+		public static string GetString22() { return Name(); }
+		public static string GetString23() { return Name(); }
+		public static string GetString24() { return Name(); }
+		public static string GetString25() { return Name(); }
+		public static string GetString26() { return Name(); }
+		public static string GetString27() { return Name(); }
+		public static string GetString28() { return Name(); }
+		public static string GetString29() { return Name(); }
+		public static string GetString30() { return Name(); }
+		public static string GetString31() { return Name(); }
+		public static string GetString32() { return Name(); }
+		public static string GetString33() { return Name(); }
+		public static string GetString34() { return Name(); }
+		public static string GetString35() { return Name(); }
+		public static string GetString36() { return Name(); }
+		public static string GetString37() { return Name(); }
+		public static string GetString38() { return Name(); }
+		public static string GetString39() { return Name(); }
+		public static string GetString40() { return Name(); }
+		public static string GetString41() { return Name(); }
+		public static string GetString42() { return Name(); }
+		public static string GetString43() { return Name(); }
+		public static string GetString44() { return Name(); }
+		public static string GetString45() { return Name(); }
+		public static string GetString46() { return Name(); }
+		public static string GetString47() { return Name(); }
+		public static string GetString48() { return Name(); }
+		public static string GetString49() { return Name(); }
+		public static string GetString50() { return Name(); }
+		public static string GetString51() { return Name(); }
+		public static string GetString53() { return Name(); }
+		public static string GetString54() { return Name(); }
+		public static string GetString56() { return Name(); }
+		public static string GetString57() { return Name(); }
+		public static string GetString58() { return Name(); }
+		public static string GetString59() { return Name(); }
+		public static string GetString60() { return Name(); }
+		public static string GetString61() { return Name(); }
+		public static string GetString62() { return Name(); }
+		public static string GetString63() { return Name(); }
+		public static string GetString64() { return Name(); }
+		public static string GetString65() { return Name(); }
+		public static string GetString66() { return Name(); }
+		public static string GetString67() { return Name(); }
+		public static string GetString68() { return Name(); }
+		public static string GetString69() { return Name(); }
+		public static string GetString70() { return Name(); }
+		public static string GetString71() { return Name(); }
+		public static string GetString72() { return Name(); }
+		public static string GetString73() { return Name(); }
+		public static string GetString74() { return Name(); }
+		public static string GetString75() { return Name(); }
+		public static string GetString76() { return Name(); }
+		public static string GetString77() { return Name(); }
+		public static string GetString78() { return Name(); }
+		public static string GetString79() { return Name(); }
+		public static string GetString80() { return Name(); }
+		public static string GetString81() { return Name(); }
+		public static string GetString82() { return Name(); }
+		public static string GetString83() { return Name(); }
+		public static string GetString84() { return Name(); }
+		public static string GetString85() { return Name(); }
+		public static string GetString86() { return Name(); }
+		public static string GetString87() { return Name(); }
+		public static string GetString88() { return Name(); }
+		public static string GetString89() { return Name(); }
+		public static string GetString90() { return Name(); }
+		public static string GetString91() { return Name(); }
+		public static string GetString92() { return Name(); }
+		public static string GetString93() { return Name(); }
+		public static string GetString94() { return Name(); }
+		public static string GetString95() { return Name(); }
+		public static string GetString96() { return Name(); }
+		public static string GetString97() { return Name(); }
+		public static string GetString98() { return Name(); }
+		public static string GetString99() { return Name(); }
+		public static string GetString100() { return Name(); }
+		public static string GetString101() { return Name(); }
+		public static string GetString102() { return Name(); }
+		public static string GetString103() { return Name(); }
+		public static string GetString104() { return Name(); }
+		public static string GetString105() { return Name(); }
+		public static string GetString106() { return Name(); }
+		public static string GetString107() { return Name(); }
+		public static string GetString108() { return Name(); }
+		public static string GetString109() { return Name(); }
+		public static string GetString110() { return Name(); }
+		public static string GetString111() { return Name(); }
+		public static string GetString112() { return Name(); }
+		public static string GetString113() { return Name(); }
+		public static string GetString114() { return Name(); }
+		public static string GetString115() { return Name(); }
+		public static string GetString116() { return Name(); }
+		public static string GetString117() { return Name(); }
+		public static string GetString118() { return Name(); }
+		public static string GetString119() { return Name(); }
+		public static string GetString120() { return Name(); }
+		public static string GetString121() { return Name(); }
+		public static string GetString122() { return Name(); }
+		public static string GetString123() { return Name(); }
+		public static string GetString124() { return Name(); }
+		public static string GetString125() { return Name(); }
+		public static string GetString126() { return Name(); }
+		public static string GetString127() { return Name(); }
+		public static string GetString128() { return Name(); }
+		public static string GetString129() { return Name(); }
+		public static string GetString130() { return Name(); }
+		public static string GetString133() { return Name(); }
+		public static string GetString134() { return Name(); }
+		public static string GetString135() { return Name(); }
+		public static string GetString136() { return Name(); }
+		public static string GetString137() { return Name(); }
+		public static string GetString138() { return Name(); }
+		public static string GetString139() { return Name(); }
+		public static string GetString140() { return Name(); }
+		public static string GetString141() { return Name(); }
+		public static string GetString142() { return Name(); }
+		public static string GetString143() { return Name(); }
+		public static string GetString144() { return Name(); }
+		public static string GetString145() { return Name(); }
+		public static string GetString146() { return Name(); }
+		public static string GetString147() { return Name(); }
+		public static string GetString148() { return Name(); }
+		public static string GetString149() { return Name(); }
+		public static string GetString150() { return Name(); }
+		public static string GetString151() { return Name(); }
+		public static string GetString152() { return Name(); }
+		public static string GetString153() { return Name(); }
+		public static string GetString154() { return Name(); }
+		public static string GetString155() { return Name(); }
+		public static string GetString156() { return Name(); }
+		public static string GetString157() { return Name(); }
+		public static string GetString158() { return Name(); }
+		public static string GetString159() { return Name(); }
+		public static string GetString160() { return Name(); }
+		public static string GetString161() { return Name(); }
+		public static string GetString162() { return Name(); }
+		public static string GetString163() { return Name(); }
+		public static string GetString164() { return Name(); }
+		public static string GetString165() { return Name(); }
+		public static string GetString166() { return Name(); }
+		public static string GetString434() { return Name(); }
+		public static string GetString439() { return Name(); }
+		public static string GetString440() { return Name(); }
+		public static string GetString441() { return Name(); }
+		public static string GetString442() { return Name(); }
+		public static string GetString443() { return Name(); }
+		public static string GetString446() { return Name(); }
+		public static string GetString450() { return Name(); }
+		public static string GetString451() { return Name(); }
+		public static string GetString452() { return Name(); }
+		public static string GetString453() { return Name(); }
+		public static string GetString454() { return Name(); }
+		public static string GetString455() { return Name(); }
+		public static string GetString459() { return Name(); }
+		public static string GetString460() { return Name(); }
+		public static string GetString461() { return Name(); }
+		public static string GetString462() { return Name(); }
+		public static string GetString463() { return Name(); }
+		public static string GetString464() { return Name(); }
+		public static string GetString465() { return Name(); }
+		public static string GetString466() { return Name(); }
+		public static string GetString467() { return Name(); }
+		public static string GetString468() { return Name(); }
+		public static string GetString469() { return Name(); }
+		public static string GetString470() { return Name(); }
+		public static string GetString471() { return Name(); }
+		public static string GetString472() { return Name(); }
+		public static string GetString473() { return Name(); }
+		public static string GetString474() { return Name(); }
+		public static string GetString475() { return Name(); }
+		public static string GetString476() { return Name(); }
+		public static string GetString477() { return Name(); }
+		public static string GetString478() { return Name(); }
+		public static string GetString480() { return Name(); }
+		public static string GetString481() { return Name(); }
+		public static string GetString485() { return Name(); }
+		public static string GetString486() { return Name(); }
+		public static string GetString487() { return Name(); }
+		public static string GetString493() { return Name(); }
+		public static string GetString541() { return Name(); }
+		public static string GetString542() { return Name(); }
+		public static string GetString543() { return Name(); }
+		public static string GetString544() { return Name(); }
+		public static string GetString545() { return Name(); }
+		public static string GetString546() { return Name(); }
+		public static string GetString547() { return Name(); }
+		public static string GetString548() { return Name(); }
+		public static string GetString549() { return Name(); }
+		public static string GetString551() { return Name(); }
+		public static string GetString552() { return Name(); }
+		public static string GetString553() { return Name(); }
+		public static string GetString554() { return Name(); }
+		public static string GetString555() { return Name(); }
+		public static string GetString556() { return Name(); }
+		public static string GetString557() { return Name(); }
+		public static string GetString558() { return Name(); }
+		public static string GetString599() { return Name(); }
+		public static string GetString601() { return Name(); }
+		public static string GetString602() { return Name(); }
+		public static string GetString603() { return Name(); }
+		public static string GetString604() { return Name(); }
+		public static string GetString605() { return Name(); }
+		public static string GetString606() { return Name(); }
+		public static string GetString607() { return Name(); }
+		public static string GetString608() { return Name(); }
+		public static string GetString610() { return Name(); }
+		public static string GetString611() { return Name(); }
+		public static string GetString612() { return Name(); }
+		public static string GetString613() { return Name(); }
+		public static string GetString615() { return Name(); }
+		public static string GetString616() { return Name(); }
+		public static string GetString617() { return Name(); }
+		public static string GetString618() { return Name(); }
+		public static string GetString644() { return Name(); }
+		public static string GetString645() { return Name(); }
+		public static string GetString646() { return Name(); }
+		public static string GetString648() { return Name(); }
+		public static string GetString649() { return Name(); }
+		public static string GetString650() { return Name(); }
+		public static string GetString651() { return Name(); }
+		public static string GetString652() { return Name(); }
+		public static string GetString653() { return Name(); }
+		public static string GetString663() { return Name(); }
+		public static string GetString664() { return Name(); }
+		public static string GetString665() { return Name(); }
+	}
+}
