@@ -192,6 +192,32 @@ namespace App.Strings
 		public static string GetString164() { return Name(); }
 		public static string GetString165() { return Name(); }
 		public static string GetString166() { return Name(); }
+		public static string GetString167() { return Name(); }
+		public static string GetString168() { return Name(); }
+		public static string GetString169() { return Name(); }
+		public static string GetString170() { return Name(); }
+		public static string GetString171() { return Name(); }
+		public static string GetString172() { return Name(); }
+		public static string GetString173() { return Name(); }
+		public static string GetString174() { return Name(); }
+		public static string GetString175() { return Name(); }
+		public static string GetString176() { return Name(); }
+		public static string GetString177() { return Name(); }
+		public static string GetString178() { return Name(); }
+		public static string GetString179() { return Name(); }
+		public static string GetString180() { return Name(); }
+		public static string GetString181() { return Name(); }
+		public static string GetString182() { return Name(); }
+		public static string GetString183() { return Name(); }
+		public static string GetString184() { return Name(); }
+		public static string GetString185() { return Name(); }
+		public static string GetString186() { return Name(); }
+		public static string GetString187() { return Name(); }
+		public static string GetString188() { return Name(); }
+		public static string GetString189() { return Name(); }
+		public static string GetString190() { return Name(); }
+		public static string GetString191() { return Name(); }
+		public static string GetString192() { return Name(); }
 		public static string GetString434() { return Name(); }
 		public static string GetString439() { return Name(); }
 		public static string GetString440() { return Name(); }

@@ -626,14 +626,15 @@ namespace MailImport
 				{
 					connectError = StringTable.GetString613() + ex.Message;
 					this.SetConnected(false);
-					Process.Start(StringTable.GetString614());
+					// Mono on Linux starts nothing for a bare URL, so the help page goes to xdg-open.
+					Process.Start("xdg-open", StringTable.GetString614());
 				}
 			}
 			catch (Exception ex2)
 			{
 				connectError = StringTable.GetString613() + ex2.Message;
 				this.SetConnected(false);
-				Process.Start(StringTable.GetString614());
+				Process.Start("xdg-open", StringTable.GetString614());
 			}
 			return this.IsConnected();
 		}
@@ -836,7 +837,7 @@ namespace MailImport
 		
 		protected void OnOpenLogClicked(object sender, EventArgs e)
 		{
-			Process.Start(StringTable.GetString614());
+			Process.Start("xdg-open", StringTable.GetString614());
 		}
 		
 		/// <summary>

@@ -468,7 +468,7 @@ namespace MailImport
             fc.AddFilter(filter);
             if (fc.Run() == (int)Gtk.ResponseType.Ok)
             {
-                foreach (string filename in fc.Filenames)
+                foreach (string filename in GetSelectedFilenames(fc))
                 {
                     string itemname = System.IO.Path.GetFileName(filename);
                     itemname = itemname.ToLower();
@@ -479,6 +479,23 @@ namespace MailImport
             fc.Destroy();
 		}
 
+
+        [System.Runtime.InteropServices.DllImport("libgtk-x11-2.0.so.0")]
+        static extern IntPtr gtk_file_chooser_get_filenames(IntPtr chooser);
+        [System.Runtime.InteropServices.DllImport("libglib-2.0.so.0")]
+        static extern void g_slist_free(IntPtr list);
+
+        // gtk-sharp 2.12's FileChooser.Filenames frees its list wrongly and aborts the program at the next
+        // collection, so the names are read from the list here and each one is freed once.
+        static List<string> GetSelectedFilenames(Gtk.FileChooserDialog chooser)
+        {
+            List<string> names = new List<string>();
+            IntPtr list = gtk_file_chooser_get_filenames(chooser.Handle);
+            for (IntPtr node = list; node != IntPtr.Zero; node = System.Runtime.InteropServices.Marshal.ReadIntPtr(node, IntPtr.Size))
+                names.Add(GLib.Marshaller.FilenamePtrToStringGFree(System.Runtime.InteropServices.Marshal.ReadIntPtr(node)));
+            g_slist_free(list);
+            return names;
+        }
 
         void AddMailbox(String path, String name)
         {
@@ -808,7 +825,8 @@ namespace MailImport
             if (Uri.TryCreate(url, UriKind.Absolute, out uri)
                 && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps))
             {
-                return Process.Start(uri.AbsoluteUri);
+                // Mono on Linux looks up xdg-open for a bare URL and then starts nothing, so the URL goes to xdg-open.
+                return Process.Start("xdg-open", uri.AbsoluteUri);
             }
             return null;
         }

@@ -1,9 +1,141 @@
+using App.Strings;
+
 namespace MailImport
 {
 	public partial class MigrationDialog
 	{
 		protected virtual void Build()
 		{
+			this.vbox1 = new Gtk.VBox();
+			this.imageLogo = new Gtk.Image();
+			this.vbox1.PackStart(this.imageLogo, false, false, 0);
+			this.vbox2 = new Gtk.VBox();
+			this.vbox2.Spacing = 6;
+			this.vbox2.BorderWidth = ((uint)(9));
+			this.hbox1 = new Gtk.HBox();
+			this.hbox1.Spacing = 6;
+			this.label1 = new Gtk.Label(Mono.Unix.Catalog.GetString(StringTable.GetString181()));
+			this.hbox1.PackStart(this.label1, false, false, 0);
+			this.label2 = new Gtk.Label();
+			this.hbox1.PackStart(this.label2, false, false, 0);
+			this.lblStatus = new Gtk.Label(Mono.Unix.Catalog.GetString(StringTable.GetString547()));
+			this.hbox1.PackStart(this.lblStatus, false, false, 0);
+			this.vseparator1 = new Gtk.VSeparator();
+			this.hbox1.PackStart(this.vseparator1, false, false, 0);
+			this.label3 = new Gtk.Label();
+			this.hbox1.PackStart(this.label3, false, false, 0);
+			this.vbox2.PackStart(this.hbox1, false, false, 0);
+			this.hseparator1 = new Gtk.HSeparator();
+			this.vbox2.PackStart(this.hseparator1, false, false, 0);
+			this.hboxUsername = new Gtk.HBox();
+			this.hboxUsername.Spacing = 6;
+			this.lblUsername = new Gtk.Label(Mono.Unix.Catalog.GetString(StringTable.GetString182()));
+			this.hboxUsername.PackStart(this.lblUsername, false, false, 0);
+			this.txtUsername = new Gtk.Entry();
+			this.txtUsername.CanFocus = true;
+			this.hboxUsername.PackStart(this.txtUsername, true, true, 0);
+			this.label4 = new Gtk.Label();
+			this.hboxUsername.PackStart(this.label4, false, false, 0);
+			this.vbox2.PackStart(this.hboxUsername, false, false, 0);
+			this.hseparator2 = new Gtk.HSeparator();
+			this.vbox2.PackStart(this.hseparator2, false, false, 0);
+			this.hboxPassword = new Gtk.HBox();
+			this.hboxPassword.Spacing = 6;
+			this.lblPassword = new Gtk.Label(Mono.Unix.Catalog.GetString(StringTable.GetString183()));
+			this.hboxPassword.PackStart(this.lblPassword, false, false, 0);
+			this.txtPassword = new Gtk.Entry();
+			this.txtPassword.CanFocus = true;
+			this.txtPassword.Visibility = false;
+			this.hboxPassword.PackStart(this.txtPassword, true, true, 0);
+			this.label5 = new Gtk.Label();
+			this.hboxPassword.PackStart(this.label5, false, false, 0);
+			this.vbox2.PackStart(this.hboxPassword, false, false, 0);
+			this.hseparator3 = new Gtk.HSeparator();
+			this.vbox2.PackStart(this.hseparator3, false, false, 0);
+			this.prgExchangeFolder = new Gtk.HBox();
+			this.hboxTarget = new Gtk.HBox();
+			this.hboxTarget.Spacing = 6;
+			this.label6 = new Gtk.Label(Mono.Unix.Catalog.GetString(StringTable.GetString184()));
+			this.hboxTarget.PackStart(this.label6, false, false, 0);
+			this.label7 = new Gtk.Label();
+			this.hboxTarget.PackStart(this.label7, false, false, 0);
+			this.checkbutton1 = new Gtk.CheckButton(Mono.Unix.Catalog.GetString(StringTable.GetString185()));
+			this.hboxTarget.PackStart(this.checkbutton1, false, false, 0);
+			this.checkbutton2 = new Gtk.CheckButton(Mono.Unix.Catalog.GetString(StringTable.GetString186()));
+			this.hboxTarget.PackStart(this.checkbutton2, false, false, 0);
+			this.checkbutton3 = new Gtk.CheckButton(Mono.Unix.Catalog.GetString(StringTable.GetString187()));
+			this.hboxTarget.PackStart(this.checkbutton3, false, false, 0);
+			this.checkbutton4 = new Gtk.CheckButton(Mono.Unix.Catalog.GetString(StringTable.GetString188()));
+			this.hboxTarget.PackStart(this.checkbutton4, false, false, 0);
+			this.checkbutton5 = new Gtk.CheckButton(Mono.Unix.Catalog.GetString(StringTable.GetString189()));
+			this.hboxTarget.PackStart(this.checkbutton5, false, false, 0);
+			this.prgExchangeFolder.PackStart(this.hboxTarget, false, false, 0);
+			this.vbox2.PackStart(this.prgExchangeFolder, false, false, 0);
+			this.hseparator4 = new Gtk.HSeparator();
+			this.vbox2.PackStart(this.hseparator4, false, false, 0);
+			this.hbox2 = new Gtk.HBox();
+			this.hbox2.Spacing = 6;
+			this.label8 = new Gtk.Label();
+			this.hbox2.PackStart(this.label8, true, true, 0);
+			this.label9 = new Gtk.Label();
+			this.hbox2.PackStart(this.label9, false, false, 0);
+			this.buttonBox1 = new Gtk.Button(Mono.Unix.Catalog.GetString(StringTable.GetString190()));
+			this.buttonBox1.CanFocus = true;
+			this.hbox2.PackStart(this.buttonBox1, false, false, 0);
+			this.vbox2.PackStart(this.hbox2, false, false, 0);
+			this.hseparator5 = new Gtk.HSeparator();
+			this.vbox2.PackStart(this.hseparator5, false, false, 0);
+			this.image1 = new Gtk.Image();
+			this.vbox2.PackStart(this.image1, false, false, 0);
+			this.hseparator6 = new Gtk.HSeparator();
+			this.vbox2.PackStart(this.hseparator6, false, false, 0);
+			this.frame1 = new Gtk.Frame();
+			this.frame1.ShadowType = Gtk.ShadowType.In;
+			this.alignment1 = new Gtk.Alignment(0F, 0F, 1F, 1F);
+			this.alignment1.LeftPadding = ((uint)(12));
+			this.vbox3 = new Gtk.VBox();
+			this.vbox3.Spacing = 6;
+			this.hbox3 = new Gtk.HBox();
+			this.hbox3.Spacing = 6;
+			this.label10 = new Gtk.Label(Mono.Unix.Catalog.GetString(StringTable.GetString191()));
+			this.hbox3.PackStart(this.label10, false, false, 0);
+			this.vseparator2 = new Gtk.VSeparator();
+			this.hbox3.PackStart(this.vseparator2, false, false, 0);
+			this.lblPath = new Gtk.Label();
+			this.hbox3.PackStart(this.lblPath, false, false, 0);
+			this.vbox3.PackStart(this.hbox3, false, false, 0);
+			this.hseparator7 = new Gtk.HSeparator();
+			this.vbox3.PackStart(this.hseparator7, false, false, 0);
+			this.hbox4 = new Gtk.HBox();
+			this.lblInfo = new Gtk.Label();
+			this.hbox4.PackStart(this.lblInfo, false, false, 0);
+			this.vbox3.PackStart(this.hbox4, false, false, 0);
+			this.hseparator8 = new Gtk.HSeparator();
+			this.vbox3.PackStart(this.hseparator8, false, false, 0);
+			this.progressbar1 = new Gtk.ProgressBar(new Gtk.Adjustment(0, 0, 100, 1, 10, 0));
+			this.vbox3.PackStart(this.progressbar1, false, false, 0);
+			this.alignment1.Add(this.vbox3);
+			this.frame1.Add(this.alignment1);
+			this.vbox2.PackStart(this.frame1, false, false, 0);
+			this.vbox1.PackStart(this.vbox2, true, true, 0);
+			this.VBox.PackStart(this.vbox1, true, true, 0);
+			this.hbuttonbox1 = (Gtk.HButtonBox)this.ActionArea;
+			this.buttonCancel = new Gtk.Button(Mono.Unix.Catalog.GetString(StringTable.GetString192()));
+			this.buttonCancel.CanFocus = true;
+			this.hbuttonbox1.PackStart(this.buttonCancel, false, false, 0);
+			this.label11 = new Gtk.Label();
+			this.hbuttonbox1.PackStart(this.label11, false, false, 0);
+			this.btnMigration = new Gtk.Button(Mono.Unix.Catalog.GetString(StringTable.GetString440()));
+			this.btnMigration.CanFocus = true;
+			this.hbuttonbox1.PackStart(this.btnMigration, false, false, 0);
+			if ((this.Child != null))
+			{
+				this.Child.ShowAll();
+			}
+			this.DefaultWidth = 560;
+			this.buttonBox1.Clicked += new System.EventHandler(this.OnConnectClicked);
+			this.buttonCancel.Clicked += new System.EventHandler(this.OnCancelClicked);
+			this.btnMigration.Clicked += new System.EventHandler(this.OnCloseClicked);
 		}
 	}
 }
