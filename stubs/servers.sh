@@ -12,9 +12,9 @@ start)
 	mkdir -p "$run/base" "$run/state" "$run/mail"
 	chmod 1777 "$run/mail"
 	sed -e "s#@RUN@#$run#g" -e "s#@STUBS@#$stubs#g" "$stubs/dovecot/dovecot.conf" > "$run/dovecot.conf"
-	alive "$run/base/master.pid" || dovecot -c "$run/dovecot.conf"
+	alive "$run/base/master.pid" || dovecot -c "$run/dovecot.conf" < /dev/null > "$run/dovecot.out" 2>&1
 	if ! alive "$run/product.pid"; then
-		nohup mono "$stubs/bin/Debug/net48/Stubs.exe" > "$run/product.log" 2>&1 &
+		nohup mono "$stubs/bin/Debug/net48/Stubs.exe" < /dev/null > "$run/product.log" 2>&1 &
 		echo $! > "$run/product.pid"
 	fi
 	wait_port 10143

@@ -39,10 +39,13 @@ namespace Tests
 				Gtk.FileChooserDialog chooser = shown as Gtk.FileChooserDialog;
 				if (chooser == null) return;
 				chooser.SetCurrentFolder(dir);
-				Gui.Later(() => {
+				// The folder loads in the background: select all once its files are listed.
+				void SelectAllAndOpen(int tries) {
 					chooser.SelectAll();
-					Gui.Later(() => chooser.Respond(Gtk.ResponseType.Ok), 300);
-				}, 500);
+					if (chooser.Filename == null && tries > 0) Gui.Later(() => SelectAllAndOpen(tries - 1), 200);
+					else Gui.Later(() => chooser.Respond(Gtk.ResponseType.Ok), 300);
+				}
+				Gui.Later(() => SelectAllAndOpen(25), 200);
 			});
 			List<string[]> rows = Gui.Rows(window);
 			Gui.Close(window);
