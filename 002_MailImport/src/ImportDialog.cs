@@ -626,15 +626,14 @@ namespace MailImport
 				{
 					connectError = StringTable.GetString613() + ex.Message;
 					this.SetConnected(false);
-					// Mono on Linux starts nothing for a bare URL, so the help page goes to xdg-open.
-					Process.Start("xdg-open", StringTable.GetString614());
+					MainWindow.OpenWebLink(StringTable.GetString614());
 				}
 			}
 			catch (Exception ex2)
 			{
 				connectError = StringTable.GetString613() + ex2.Message;
 				this.SetConnected(false);
-				Process.Start("xdg-open", StringTable.GetString614());
+				MainWindow.OpenWebLink(StringTable.GetString614());
 			}
 			return this.IsConnected();
 		}
@@ -837,7 +836,7 @@ namespace MailImport
 		
 		protected void OnOpenLogClicked(object sender, EventArgs e)
 		{
-			Process.Start("xdg-open", StringTable.GetString614());
+			MainWindow.OpenWebLink(StringTable.GetString614());
 		}
 		
 		/// <summary>

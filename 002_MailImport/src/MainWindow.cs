@@ -819,7 +819,7 @@ namespace MailImport
             }
         }
 
-        private static Process OpenWebLink(string url)
+        internal static Process OpenWebLink(string url)
         {
             Uri uri;
             if (Uri.TryCreate(url, UriKind.Absolute, out uri)
