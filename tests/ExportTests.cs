@@ -14,10 +14,14 @@ namespace Tests
 			return StringTable.GetString549() + "/" + Path.GetFileName(mbox);
 		}
 
+		// The texts of the last export dialog's status label.
+		static List<string> texts;
+
 		static List<string> Export(MainWindow window, string user, string password) {
 			return Gui.Run(() => Gui.Field<Gtk.Action>(window, "exportAction").Activate(), shown => {
 				MigrationDialog dialog = shown as MigrationDialog;
 				if (dialog == null) return;
+				texts = Gui.Texts(Gui.Field<Gtk.Label>(dialog, "lblInfo"));
 				Gui.Type(dialog, "txtUsername", user);
 				Gui.Type(dialog, "txtPassword", password);
 				Gui.Later(() => {
@@ -39,6 +43,7 @@ namespace Tests
 			Assert.All(small, m => Assert.True(m.Flags.Value.HasFlag(MessageFlags.Seen)));
 			Assert.Equal(30, Gui.ServerFolder(Folder(forty)).Count);
 			Assert.Equal(StringTable.GetString443(), status);
+			Assert.Equal(StringTable.GetString443(), texts.Last());
 		}
 
 		[Fact]

@@ -31,6 +31,7 @@ namespace Tests
 			Environment.SetEnvironmentVariable("BROWSER", browser);
 			Thread thread = new Thread(() => {
 				Gtk.Application.Init();
+				SynchronizationContext.SetSynchronizationContext(new macOS_AppLuncher.GtkSynchronizationContext());
 				foreach (Action action in work.GetConsumingEnumerable()) action();
 			});
 			thread.IsBackground = true;
@@ -97,6 +98,14 @@ namespace Tests
 				Guard(action);
 				return false;
 			});
+		}
+
+		// The texts that the label shows from now on; one set from another thread than the GTK thread is marked so.
+		public static List<string> Texts(Gtk.Label label) {
+			List<string> texts = new List<string>();
+			Thread gtk = Thread.CurrentThread;
+			label.AddNotification("label", (o, args) => texts.Add((Thread.CurrentThread == gtk ? "" : "off the GTK thread: ") + label.Text));
+			return texts;
 		}
 
 		public static T Field<T>(object target, string name) {

@@ -18,9 +18,11 @@ namespace Tests
 		public void ImportUploadsEachFileIntoItsOwnFolderUpToTheTrialLimit() {
 			string three = Gui.Mbox("three", 3), forty = Gui.Mbox("forty", 40);
 			MainWindow window = Gui.Window(three, forty);
+			List<string> texts = null;
 			Gui.Run(() => Gui.Field<Gtk.Action>(window, "importAction").Activate(), shown => {
 				ImportDialog dialog = shown as ImportDialog;
 				if (dialog == null) return;
+				texts = Gui.Texts(Gui.Field<Gtk.Label>(dialog, "label10"));
 				Gui.Type(dialog, "EntryHostname", "test");
 				Gui.Type(dialog, "entryUsername", "secret");
 				Gui.Later(() => {
@@ -34,6 +36,7 @@ namespace Tests
 			Assert.Equal(new[] { "message 1", "message 2", "message 3" }, small.Select(m => m.Envelope.Subject));
 			Assert.Equal(30, Gui.ServerFolder(Folder(StringTable.GetString602(), forty)).Count);
 			Assert.Equal(StringTable.GetString443(), status);
+			Assert.Equal(StringTable.GetString443(), texts.Last());
 		}
 
 		[Fact]
