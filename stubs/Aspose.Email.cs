@@ -46,15 +46,20 @@ namespace Aspose.Email
 
 namespace Aspose.Email.Storage.Mbox
 {
-	public class MboxrdStorageReader
+	public class MboxrdStorageReader : IDisposable
 	{
 		readonly string path;
+		readonly FileStream stream;
 		readonly MimeParser parser;
 
 		// The flag is the caller's and changes nothing here.
 		public MboxrdStorageReader(string path, bool flag) {
 			this.path = path;
-			this.parser = new MimeParser(File.OpenRead(path), MimeFormat.Mbox);
+			this.stream = File.OpenRead(path);
+			this.parser = new MimeParser(this.stream, MimeFormat.Mbox);
+		}
+		public void Dispose() {
+			this.stream.Dispose();
 		}
 		// Parses the whole file once; a file that is not an mbox throws a FormatException.
 		public int GetTotalItemsCount() {
@@ -250,7 +255,7 @@ namespace Aspose.Email.Clients.Imap
 	}
 
 	// Connects and logs in on the first command that needs the server, so connection and login errors are thrown there.
-	public class ImapClient
+	public class ImapClient : IDisposable
 	{
 		readonly MailKit.Net.Imap.ImapClient client = new MailKit.Net.Imap.ImapClient();
 		public string Host { get; set; }
@@ -314,6 +319,10 @@ namespace Aspose.Email.Clients.Imap
 		}
 		public void AppendMessage(string folderName, string fileName) {
 			this.Folder(folderName).Append(new AppendRequest(MimeMessage.Load(fileName)));
+		}
+		// Closes the connection.
+		public void Dispose() {
+			this.client.Dispose();
 		}
 	}
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using App.Strings;
@@ -14,8 +15,9 @@ namespace Tests
 			return StringTable.GetString549() + "/" + Path.GetFileName(mbox);
 		}
 
-		// The texts of the last export dialog's status label.
+		// The texts of the last export dialog's status label, and whether it handled its events while it logged in.
 		static List<string> texts;
+		static bool handledWhileConnecting;
 
 		static List<string> Export(MainWindow window, string user, string password) {
 			return Gui.Run(() => Gui.Field<Gtk.Action>(window, "exportAction").Activate(), shown => {
@@ -25,6 +27,8 @@ namespace Tests
 				Gui.Type(dialog, "txtUsername", user);
 				Gui.Type(dialog, "txtPassword", password);
 				Gui.Later(() => {
+					handledWhileConnecting = false;
+					Gui.Later(() => handledWhileConnecting = Gui.Field<BackgroundWorker>(dialog, "worker") == null);
 					Gui.Click(dialog, "buttonBox1");
 					Gui.Later(() => dialog.Respond(Gtk.ResponseType.Close), 500);
 				});
@@ -44,6 +48,7 @@ namespace Tests
 			Assert.Equal(30, Gui.ServerFolder(Folder(forty)).Count);
 			Assert.Equal(StringTable.GetString443(), status);
 			Assert.Equal(StringTable.GetString443(), texts.Last());
+			Assert.True(handledWhileConnecting);
 		}
 
 		[Fact]

@@ -32,6 +32,11 @@ namespace Tests
 			Thread thread = new Thread(() => {
 				Gtk.Application.Init();
 				SynchronizationContext.SetSynchronizationContext(new macOS_AppLuncher.GtkSynchronizationContext());
+				// An exception in one of the program's GTK handlers fails the test instead of ending the run.
+				GLib.ExceptionManager.UnhandledException += args => {
+					failure = failure ?? (Exception)args.ExceptionObject;
+					args.ExitApplication = false;
+				};
 				foreach (Action action in work.GetConsumingEnumerable()) action();
 			});
 			thread.IsBackground = true;

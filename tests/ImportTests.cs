@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using App.Strings;
@@ -19,6 +20,7 @@ namespace Tests
 			string three = Gui.Mbox("three", 3), forty = Gui.Mbox("forty", 40);
 			MainWindow window = Gui.Window(three, forty);
 			List<string> texts = null;
+			bool handledWhileConnecting = false;
 			Gui.Run(() => Gui.Field<Gtk.Action>(window, "importAction").Activate(), shown => {
 				ImportDialog dialog = shown as ImportDialog;
 				if (dialog == null) return;
@@ -26,6 +28,8 @@ namespace Tests
 				Gui.Type(dialog, "EntryHostname", "test");
 				Gui.Type(dialog, "entryUsername", "secret");
 				Gui.Later(() => {
+					// The dialog handles its events while it logs in, before the upload's worker starts.
+					Gui.Later(() => handledWhileConnecting = Gui.Field<BackgroundWorker>(dialog, "backgroundWorker") == null);
 					Gui.Click(dialog, "btnTest");
 					Gui.Later(() => dialog.Respond(Gtk.ResponseType.Close), 500);
 				});
@@ -37,13 +41,15 @@ namespace Tests
 			Assert.Equal(30, Gui.ServerFolder(Folder(StringTable.GetString602(), forty)).Count);
 			Assert.Equal(StringTable.GetString443(), status);
 			Assert.Equal(StringTable.GetString443(), texts.Last());
+			Assert.True(handledWhileConnecting);
 		}
 
 		[Fact]
-		public void ImportFromTheFilterButtonWarnsOnEmptyFieldsAndShowsTheLoginError() {
+		public void ImportFromTheFilterButtonWarnsOnEmptyFieldsShowsTheLoginErrorAndLogsInAgain() {
 			string mbox = Gui.Mbox("refused", 2);
 			MainWindow window = Gui.Window(mbox);
 			Gui.Opened(0);
+			List<IMessageSummary> afterRefusal = new List<IMessageSummary>();
 			List<string> messages = Gui.Run(() => Gui.Click(window, "filterButton"), shown => {
 				ImportDialog dialog = shown as ImportDialog;
 				if (dialog == null) return;
@@ -53,7 +59,11 @@ namespace Tests
 					Gui.Click(dialog, "btnTest");
 					Gui.Type(dialog, "entryUsername", "wrong");
 					Gui.Click(dialog, "btnTest");
-					dialog.Respond(Gtk.ResponseType.Close);
+					afterRefusal = Gui.ServerFolder(Folder(StringTable.GetString602(), mbox));
+					// A second attempt with the right password does not end on the first one's error.
+					Gui.Type(dialog, "entryUsername", "secret");
+					Gui.Click(dialog, "btnTest");
+					Gui.Later(() => dialog.Respond(Gtk.ResponseType.Close), 500);
 				});
 			});
 			Gui.Close(window);
@@ -62,7 +72,8 @@ namespace Tests
 			Assert.Equal(StringTable.GetString543(), messages[1]);
 			Assert.Equal(StringTable.GetString613() + "Authentication failed.", messages[2]);
 			Assert.Equal(new[] { StringTable.GetString614() }, Gui.Opened(1));
-			Assert.Null(Gui.ServerFolder(Folder(StringTable.GetString602(), mbox)));
+			Assert.Null(afterRefusal);
+			Assert.Equal(2, Gui.ServerFolder(Folder(StringTable.GetString602(), mbox)).Count);
 		}
 	}
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
 using System.Reflection;
 using App.Strings;
@@ -71,9 +72,33 @@ namespace Tests
 			List<string[]> browsed = Gui.Rows(window);
 			Gui.Run(() => Gui.Click(window, "clearButton"));
 			List<string[]> cleared = Gui.Rows(window);
+			// Clear clicked again and again while the scan of a larger folder is still adding files.
+			string many = Gui.Folder();
+			for (int i = 0; i < 1000; i++) Gui.Mbox("m" + i, 3, many);
+			BackgroundWorker done = Gui.Field<BackgroundWorker>(window, "scanWorker");
+			int clearedWhileScanning = 0;
+			Gui.Run(() => Gui.Click(window, "browseFolderButton"), shown => {
+				Gtk.FileChooserDialog chooser = shown as Gtk.FileChooserDialog;
+				if (chooser == null) return;
+				chooser.SetCurrentFolder(many);
+				void ClearWhileScanning() {
+					BackgroundWorker scan = Gui.Field<BackgroundWorker>(window, "scanWorker");
+					if (scan != done) {
+						if (!scan.IsBusy) return;
+						clearedWhileScanning++;
+						Gui.Click(window, "clearButton");
+					}
+					Gui.Later(ClearWhileScanning);
+				}
+				Gui.Later(() => {
+					chooser.Respond(Gtk.ResponseType.Ok);
+					ClearWhileScanning();
+				}, 500);
+			});
 			Gui.Close(window);
 			Assert.Equal(new[] { inner, "inner.mbox", "2" }, Assert.Single(browsed));
 			Assert.Empty(cleared);
+			Assert.True(clearedWhileScanning > 0);
 		}
 	}
 }

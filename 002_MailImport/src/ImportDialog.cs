@@ -309,9 +309,13 @@ namespace MailImport
 			this.securityMode = securityMode;
 			this.port = port;
 			this.SetConnected(false);
+			// The error of an earlier attempt is cleared before the thread starts, so it cannot end
+			// the wait at once.
+			connectError = StringTable.GetString3();
 			new Thread(new ThreadStart(this.con_import_IMAP)).Start();
 			// This polls on the UI thread until the login thread sets the connected flag or writes
-			// an error. If neither ever happens, the loop never ends, because there is no timeout.
+			// an error, handling the pending GTK events between polls so the dialog keeps redrawing.
+			// If neither ever happens, the loop never ends, because there is no timeout.
 			while (!this.IsConnected())
 			{
 				// The error text is read before the connected flag is checked again, so a failed
@@ -324,7 +328,11 @@ namespace MailImport
 				else
 				{
 					label10.Text = statusText;
-					Thread.Sleep(500);
+					while (GLib.MainContext.Pending())
+					{
+						GLib.MainContext.Iteration();
+					}
+					Thread.Sleep(50);
 				}
 			}
 			if (this.IsConnected())
@@ -478,6 +486,7 @@ namespace MailImport
 								}
 								catch{}
 							}
+							this.reader.Dispose();
 						}
 					}
 					catch{}
@@ -492,7 +501,7 @@ namespace MailImport
 				this.SetImapClient(null);
 				// This runs on a separate thread. It resets the client first so that a failed
 				// login does not leave the old client in use.
-				this.SetConnected(this.login_IMAP(this.userName, this.password, this.securityMode, this.host, this.port));
+				this.SetConnected(this.login_IMAP(this.userName, this.password, this.host, this.securityMode, this.port));
 			}
 			catch{}
 		}
@@ -604,7 +613,7 @@ namespace MailImport
 					// ListFolders is the first call that needs the server, so connection and login
 					// errors show up here and set connectError.
 					this.SetFolders(this.GetImapClient().ListFolders());
-					if (hostname != StringTable.GetString609() || hostname != StringTable.GetString610())
+					if (hostname != StringTable.GetString609() && hostname != StringTable.GetString610())
 					{
 						if (this.GetFolders().Count > 0)
 						{
@@ -664,7 +673,7 @@ namespace MailImport
 				label10.Text = StringTable.GetString616();
 				// This always connects with fixed security and port values; whatever is typed into
 				// the advanced settings is not passed here.
-				this.startUploading(this.EntryHostname.Text, this.entryUsername.Text, StringTable.GetString603(), StringTable.GetString609(), StringTable.GetString600());
+				this.startUploading(this.EntryHostname.Text, this.entryUsername.Text, StringTable.GetString609(), StringTable.GetString603(), StringTable.GetString600());
 				if (this.IsConnected())
 				{
 					this.labelAlert.ModifyFg(Gtk.StateType.Normal, new Gdk.Color(24, 143, 89));
@@ -709,19 +718,19 @@ namespace MailImport
 				{
 					if (!string.IsNullOrEmpty(this.GetLastStatus()))
 					{
-						// Long strings are cut to the part after index 79 so the labels keep their
-						// width. An 85-character status shows its last 6 characters.
+						// Long strings are cut to their first 80 characters so the labels keep their
+						// width.
 						if (this.GetLastStatus().Length > 80)
 						{
-							this.SetLastStatus(this.GetLastStatus().Substring(79));
+							this.SetLastStatus(this.GetLastStatus().Substring(0, 80));
 						}
 						if (this.currentPath.Length > 80)
 						{
-							this.currentPath = this.currentPath.Substring(79);
+							this.currentPath = this.currentPath.Substring(0, 80);
 						}
 						if (this.currentName.Length > 80)
 						{
-							this.currentName = this.currentName.Substring(79);
+							this.currentName = this.currentName.Substring(0, 80);
 						}
 						this.label10.Text = this.GetLastStatus();
 						this.progresslblprogress.Text = this.currentName;
@@ -729,8 +738,9 @@ namespace MailImport
 					}
 					GLib.MainContext.Iteration();
 				}
-				// After an import the client is replaced with a fresh, unconnected one and the
-				// connected flag is cleared, so a new run has to log in again.
+				// After an import the client is closed and replaced with a fresh, unconnected one and
+				// the connected flag is cleared, so a new run has to log in again.
+				this.GetImapClient().Dispose();
 				this.SetImapClient(new ImapClient());
 				this.SetConnected(false);
 				this.labelAlert.Text = StringTable.GetString618();
@@ -755,11 +765,15 @@ namespace MailImport
 					}
 					catch
 					{
+						throw;
 					}
 				}
 			}
 			catch
 			{
+				// The error is handed on, so the worker's completion reports it.
+				this.bRunning = false;
+				throw;
 			}
 			this.bRunning = false;
 		}

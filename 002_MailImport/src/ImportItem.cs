@@ -29,6 +29,9 @@ namespace MailImport {
 		public void SetReader(MboxrdStorageReader value) {
 			this.reader = value;
 		}
+		public MboxrdStorageReader GetReader() {
+			return this.reader;
+		}
 		public void SetIter(TreeIter value) {
 			this.iter = value;
 		}

@@ -186,6 +186,7 @@ namespace MailImport
             ListStore liststore = new ListStore(typeof(string), typeof(string), typeof(string));
             if (mailboxes != null)
             {
+                lock (mailboxes)
                 foreach (ImportItem k in mailboxes)
                 {
                     TreeIter iter = liststore.AppendValues(k.GetFilePath(), k.GetFileName(), k.GetItemCount());
@@ -472,7 +473,7 @@ namespace MailImport
                 {
                     string itemname = System.IO.Path.GetFileName(filename);
                     itemname = itemname.ToLower();
-                    AddMailbox(filename, itemname);
+                    lock (mailboxes) AddMailbox(filename, itemname);
                 }
                 RefreshFileList();               
             }
@@ -510,11 +511,12 @@ namespace MailImport
             }
             if (exists == false)
             {
+                MboxrdStorageReader mbr = null;
                 try
                 {
                     if ((File.Exists(path)))
                     {
-                        MboxrdStorageReader mbr = new MboxrdStorageReader(path, true);
+                        mbr = new MboxrdStorageReader(path, true);
                         if (mbr != null)
                         {
                             int i = mbr.GetTotalItemsCount();
@@ -527,7 +529,11 @@ namespace MailImport
                         }
                     }
                 }
-                catch { }
+                catch
+                {
+                    if (mbr != null)
+                        mbr.Dispose();
+                }
             }
      
         }
@@ -545,14 +551,14 @@ namespace MailImport
                     try
                     {
                         string extn = file.Extension.ToLower();
-                        if (extn != StringTable.GetString57() || extn != StringTable.GetString58())
+                        if (extn != StringTable.GetString57() && extn != StringTable.GetString58())
                         {
                             string locn = file.FullName;
                             string namer = file.Name;
                             namer = namer.ToLower();
                             namer = namer.Replace(StringTable.GetString59(), StringTable.GetString3());
                             this.statusMessage = StringTable.GetString56() + locn;
-                            AddMailbox(locn, namer);
+                            lock (mailboxes) AddMailbox(locn, namer);
                         }
                     }
                     catch { }
@@ -576,6 +582,7 @@ namespace MailImport
             fc.AddButton(Gtk.Stock.SelectAll, Gtk.ResponseType.Ok);
             fc.DefaultResponse = Gtk.ResponseType.Ok;
             fc.SelectMultiple = false;
+            this.selectedFolder = StringTable.GetString3();
             if (fc.Run() == (int)Gtk.ResponseType.Ok)
             {
                 this.selectedFolder = fc.CurrentFolder;
@@ -649,11 +656,13 @@ namespace MailImport
 		{
             if (mailboxes != null)
             {
+                lock (mailboxes)
                 foreach (ImportItem k in mailboxes.ToArray())
                 {
                     try
                     {
                         mailboxes.Remove(k);
+                        k.GetReader().Dispose();
                     }
                     catch { }
                 }

@@ -250,15 +250,15 @@ namespace MailImport
 					{
 						if(StatusText.Length> 80)
 						{
-							StatusText = StatusText.Substring(79);
+							StatusText = StatusText.Substring(0, 80);
 						}
 						if(_PrivatedestinationPath.Length > 80)
 						{
-							_PrivatedestinationPath=_PrivatedestinationPath.Substring(79);
+							_PrivatedestinationPath=_PrivatedestinationPath.Substring(0, 80);
 						}
 						if(_rootPath2.Length > 80)
 						{
-							_rootPath2=_rootPath2.Substring(79);
+							_rootPath2=_rootPath2.Substring(0, 80);
 						}
 						lblInfo.Text = StatusText;
 					
@@ -280,8 +280,8 @@ namespace MailImport
 			}
 		}
 		/// <summary>
-		/// fPack is true only while the import runs. Exceptions are swallowed, so the worker
-		/// completes normally even if the import fails.
+		/// fPack is true only while the import runs. An exception is handed on, so the worker's
+		/// completion reports the failure.
 		/// </summary>
 		public void RunExport(object sender, DoWorkEventArgs e)
 		{
@@ -291,6 +291,8 @@ namespace MailImport
 				if(Items!=null)
 					ImportMailboxes();
 			} catch {
+				fPack = false;
+				throw;
 			}
 			fPack = false;
 		}
@@ -560,7 +562,7 @@ namespace MailImport
 						string strTitle=item.ProfessionalInfo.Title;
 						if(!string.IsNullOrEmpty(strTitle))
 						{
-							temp.Surname=strTitle;
+							temp.JobTitle=strTitle;
 						}
 						string strAssistant=item.ProfessionalInfo.Assistant;
 						if(!string.IsNullOrEmpty(strAssistant))
@@ -596,11 +598,10 @@ namespace MailImport
 							pae2.CountryOrRegion=hcountry;
 						}
 						string hcountrycode=item.PhysicalAddresses.HomeAddress.CountryCode;
-						if(!string.IsNullOrEmpty(hcountrycode))
+						if(!string.IsNullOrEmpty(hcountrycode) && string.IsNullOrEmpty(hcountry))
 						{
-							// The country code is appended directly after the country name with no
-							// separator.
-							pae2.CountryOrRegion+=hcountrycode;
+							// The country code stands in for the country name only where no name is given.
+							pae2.CountryOrRegion=hcountrycode;
 						}
 						string hpostcode=item.PhysicalAddresses.HomeAddress.PostalCode;
 						if(!string.IsNullOrEmpty(hpostcode))
@@ -1218,6 +1219,7 @@ namespace MailImport
 							catch
 							{
 							} 
+							this.reader.Dispose();
 						}
 				}catch
 				{
@@ -1281,17 +1283,23 @@ namespace MailImport
 			this._message =StringTable.GetString3 ();
 			Thread thetest = new Thread(new ThreadStart(AttemptExchangeConnection));
 			thetest.Start();
-			// This blocks the GTK thread in 500 ms steps without pumping events. It ends only when
-			// the connection thread sets Connected or leaves an error text in _message. If neither
-			// happens, the dialog stays frozen.
+			// This holds the GTK thread in 50 ms steps, handling the pending events between them so
+			// the dialog keeps redrawing; the connect button is off meanwhile. It ends only when the
+			// connection thread sets Connected or leaves an error text in _message.
+			buttonBox1.Sensitive = false;
 			while(!Connected)
 			{
 				if(!string.IsNullOrEmpty(this._message))
 				{
 					break;
 				}
-				Thread.Sleep(500);
+				while(GLib.MainContext.Pending())
+				{
+					GLib.MainContext.Iteration();
+				}
+				Thread.Sleep(50);
 			}
+			buttonBox1.Sensitive = true;
 		}
 		private void AttemptExchangeConnection()
 		{
