@@ -1285,7 +1285,8 @@ namespace MailImport
 			thetest.Start();
 			// This holds the GTK thread in 50 ms steps, handling the pending events between them so
 			// the dialog keeps redrawing; the connect button is off meanwhile. It ends only when the
-			// connection thread sets Connected or leaves an error text in _message.
+			// connection thread sets Connected or leaves an error text in _message; if neither
+			// happens, it never ends.
 			buttonBox1.Sensitive = false;
 			while(!Connected)
 			{
