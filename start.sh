@@ -3,8 +3,8 @@
 # under Xvfb where there is no display. Stop the servers with stubs/servers.sh stop.
 set -eu
 cd "$(dirname "$0")"
-dotnet build 001_GarroMex/GarroMex.csproj -nologo -v q -clp:ErrorsOnly
+dotnet build GarroMex/GarroMex.csproj -nologo -v q -clp:ErrorsOnly
 stubs/servers.sh start
 xvfb=()
 [ -n "${DISPLAY:-}" ] || xvfb=(xvfb-run -a -s "-screen 0 1280x1024x24")
-exec "${xvfb[@]}" mono 001_GarroMex/bin/Debug/net48/GarroMex.exe
+exec "${xvfb[@]}" mono GarroMex/bin/Debug/net48/GarroMex.exe
