@@ -25,8 +25,8 @@ namespace Tests
 				ImportDialog dialog = shown as ImportDialog;
 				if (dialog == null) return;
 				texts = Gui.Texts(Gui.Field<Gtk.Label>(dialog, "label10"));
-				Gui.Type(dialog, "EntryHostname", "test");
-				Gui.Type(dialog, "entryUsername", "secret");
+				Gui.Type(dialog, "entryUsername", "test");
+				Gui.Type(dialog, "entryPassword", "secret");
 				Gui.Later(() => {
 					// The dialog handles its events while it logs in, before the upload's worker starts.
 					Gui.Later(() => handledWhileConnecting = Gui.Field<BackgroundWorker>(dialog, "backgroundWorker") == null);
@@ -55,13 +55,13 @@ namespace Tests
 				if (dialog == null) return;
 				Gui.Later(() => {
 					Gui.Click(dialog, "btnTest");
-					Gui.Type(dialog, "EntryHostname", "test");
+					Gui.Type(dialog, "entryUsername", "test");
 					Gui.Click(dialog, "btnTest");
-					Gui.Type(dialog, "entryUsername", "wrong");
+					Gui.Type(dialog, "entryPassword", "wrong");
 					Gui.Click(dialog, "btnTest");
 					afterRefusal = Gui.ServerFolder(Folder(StringTable.GetString602(), mbox));
 					// A second attempt with the right password does not end on the first one's error.
-					Gui.Type(dialog, "entryUsername", "secret");
+					Gui.Type(dialog, "entryPassword", "secret");
 					Gui.Click(dialog, "btnTest");
 					Gui.Later(() => dialog.Respond(Gtk.ResponseType.Close), 500);
 				});

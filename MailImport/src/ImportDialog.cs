@@ -51,14 +51,14 @@ namespace MailImport
 		private Gtk.Label label1;
 		private Gtk.Label labelAlert;
 		private Gtk.Label labelStatus;
-		private Gtk.HBox hboxHostname;
+		private Gtk.HBox hboxUsername;
 		private Gtk.Label label2;
-		private Gtk.Entry EntryHostname;
+		private Gtk.Entry entryUsername;
 		private Gtk.Label label3;
 		private Gtk.HSeparator hseparator2;
-		private Gtk.HBox hboxUsername;
+		private Gtk.HBox hboxPassword;
 		private Gtk.Label label4;
-		private Gtk.Entry entryUsername;
+		private Gtk.Entry entryPassword;
 		private Gtk.Label label5;
 		private Gtk.HSeparator hseparator3;
 		private Gtk.HBox hbox5;
@@ -82,7 +82,7 @@ namespace MailImport
 		private Gtk.HSeparator hseparator7;
 		private Gtk.ProgressBar progressBar;
 		private Gtk.HButtonBox hbuttonbox1;
-		private Gtk.Button btnExport;
+		private Gtk.Button btnStop;
 		private Gtk.Label label9;
 		private Gtk.Button btnCancel;
 		
@@ -202,24 +202,23 @@ namespace MailImport
 				ImapFolderInfo imapFolderInfo = null;
 				if (this.GetImapClient() != null)
 				{
-					string[] array = folderPath.Split(new string[]
+					string[] levels = folderPath.Split(new string[]
 					{
 						StringTable.GetString422(),
 						StringTable.GetString14()
 					}, StringSplitOptions.None);
-					string text = StringTable.GetString3();
+					string path = StringTable.GetString3();
 					string fullname = StringTable.GetString3();
-					string[] array2 = array;
 					// Each level has its own try block, so if creating one level fails the loop
 					// still goes on to the deeper levels.
-					foreach (string text2 in array2)
+					foreach (string level in levels)
 					{
 						try
 						{
-							if (!string.IsNullOrEmpty(text2))
+							if (!string.IsNullOrEmpty(level))
 							{
-								text = this.combinePath(text, text2);
-								fullname = text.Replace(System.IO.Path.DirectorySeparatorChar.ToString(), this.GetImapClient().Delimiter.ToString());
+								path = this.combinePath(path, level);
+								fullname = path.Replace(System.IO.Path.DirectorySeparatorChar.ToString(), this.GetImapClient().Delimiter.ToString());
 								if (!string.IsNullOrEmpty(fullname) && !this.GetImapClient().ExistFolder(fullname))
 								{
 									this.GetImapClient().CreateFolder(fullname);
@@ -230,7 +229,7 @@ namespace MailImport
 						{
 						}
 					}
-					fullname = text.Replace(System.IO.Path.DirectorySeparatorChar.ToString(), this.GetImapClient().Delimiter.ToString());
+					fullname = path.Replace(System.IO.Path.DirectorySeparatorChar.ToString(), this.GetImapClient().Delimiter.ToString());
 					if (this.GetImapClient().ExistFolder(fullname))
 					{
 						imapFolderInfo = this.GetImapClient().GetFolderInfo(fullname);
@@ -390,7 +389,7 @@ namespace MailImport
 				{
 					// Only rows whose first column matches the marker value can be exported. If
 					// the model is missing or reading the row throws, export is allowed.
-					if(((Gtk.TreeModel)this.GetFolderView().Model).GetValue(iter, 0).ToString() == StringTable.GetString478())
+					if(this.GetFolderView().Model.GetValue(iter, 0).ToString() == StringTable.GetString478())
 					{
 						result = true;
 					}
@@ -413,7 +412,7 @@ namespace MailImport
 			{
  				Directory.CreateDirectory(GetSaveDirectory());
 			}
-			string text = StringTable.GetString602();
+			string rootFolder = StringTable.GetString602();
 			if(GetMailItems()!=null){
 				foreach (ImportItem current in GetMailItems())
 				{
@@ -430,7 +429,7 @@ namespace MailImport
 						// files never carry over from one archive to the next.
 						DeleteDirectory(GetSaveDirectory(), true);
 						bStop = false;
-						string folderPath = this.combinePath(text, pathToImport);
+						string folderPath = this.combinePath(rootFolder, pathToImport);
 						// The folder path starts from a fixed root and takes the item's relative
 						// path, so archives go into matching folders below that root on the
 						// server.
@@ -545,7 +544,7 @@ namespace MailImport
 				// previous value. For value 12 and total 30, 1200/30 gives 40.
 				if (total > 5)
 				{
-					this.Percentage = (int)Math.Round((double)(100 * value) / (double)total);
+					this.Percentage = (int)Math.Round((double)(100 * value) / total);
 				}
 			}
 			catch
@@ -650,12 +649,12 @@ namespace MailImport
 		protected void OnConnectClicked(object sender, EventArgs e)
 		{
 			this.SetImporting(false);
-			if (string.IsNullOrEmpty(this.EntryHostname.Text))
+			if (string.IsNullOrEmpty(this.entryUsername.Text))
 			{
 				this.ShowMessage(StringTable.GetString542());
 				return;
 			}
-			if (string.IsNullOrEmpty(this.entryUsername.Text))
+			if (string.IsNullOrEmpty(this.entryPassword.Text))
 			{
 				this.ShowMessage(StringTable.GetString543());
 				return;
@@ -673,7 +672,7 @@ namespace MailImport
 				label10.Text = StringTable.GetString616();
 				// This always connects with fixed security and port values; whatever is typed into
 				// the advanced settings is not passed here.
-				this.startUploading(this.EntryHostname.Text, this.entryUsername.Text, StringTable.GetString609(), StringTable.GetString603(), StringTable.GetString600());
+				this.startUploading(this.entryUsername.Text, this.entryPassword.Text, StringTable.GetString609(), StringTable.GetString603(), StringTable.GetString600());
 				if (this.IsConnected())
 				{
 					this.labelAlert.ModifyFg(Gtk.StateType.Normal, new Gdk.Color(24, 143, 89));
@@ -699,8 +698,8 @@ namespace MailImport
 			this.btnCancel.Label = StringTable.GetString439();
 			if (this.GetMailItems() != null && this.GetMailItems().Count > 0)
 			{
-				this.EntryHostname.Sensitive = false;
 				this.entryUsername.Sensitive = false;
+				this.entryPassword.Sensitive = false;
 				this.backgroundWorker=new BackgroundWorker();
 				this.backgroundWorker.DoWork+=new DoWorkEventHandler(this.OnDoWork);
 				this.backgroundWorker.RunWorkerCompleted+=new RunWorkerCompletedEventHandler(this.ImportBackgroundWorker_RunWorkerCompleted);
@@ -734,7 +733,7 @@ namespace MailImport
 						}
 						this.label10.Text = this.GetLastStatus();
 						this.progresslblprogress.Text = this.currentName;
-						this.progressBar.Adjustment.Value = (double)this.Percentage;
+						this.progressBar.Adjustment.Value = this.Percentage;
 					}
 					GLib.MainContext.Iteration();
 				}
@@ -744,8 +743,8 @@ namespace MailImport
 				this.SetImapClient(new ImapClient());
 				this.SetConnected(false);
 				this.labelAlert.Text = StringTable.GetString618();
-				this.EntryHostname.Sensitive = true;
 				this.entryUsername.Sensitive = true;
+				this.entryPassword.Sensitive = true;
 				this.btnCancel.Label = StringTable.GetString440();
 				this.progressBar.Adjustment.Value = 0d;
 			}
