@@ -52,12 +52,6 @@ namespace Microsoft.Exchange.WebServices.Data
 		}
 	}
 
-	public class Mailbox
-	{
-		public Mailbox(string address) {
-		}
-	}
-
 	// Every child is listed, whatever the page size.
 	public class FolderView
 	{

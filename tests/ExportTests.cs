@@ -29,7 +29,7 @@ namespace Tests
 				Gui.Later(() => {
 					handledWhileConnecting = false;
 					Gui.Later(() => handledWhileConnecting = Gui.Field<BackgroundWorker>(dialog, "worker") == null);
-					Gui.Click(dialog, "buttonBox1");
+					Gui.Click(dialog, "btnConnect");
 					Gui.Later(() => dialog.Respond(Gtk.ResponseType.Close), 500);
 				});
 			});

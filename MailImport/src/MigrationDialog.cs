@@ -16,7 +16,7 @@ namespace MailImport
 	public partial class MigrationDialog : Gtk.Dialog
 	{
 		TreeView _view;
-		bool _isResult = false;
+		bool _connected = false;
 		List<ImportItem> _selected;
 		string _outputDirectory;
 		string _mailboxName;
@@ -25,14 +25,14 @@ namespace MailImport
 		string _message = StringTable.GetString3 ();
 		string _userName = StringTable.GetString3 ();
 		string _password = StringTable.GetString3 ();
-		string _url = StringTable.GetString3 ();
-		string _advUrl = StringTable.GetString3 ();
-		string _rootPath2 = StringTable.GetString3 ();
-		string _PrivatedestinationPath = StringTable.GetString3 ();
-		string _PrivatedestinationPath2 = StringTable.GetString3 ();
+		string _serverVersion = StringTable.GetString3 ();
+		string _serverAddress = StringTable.GetString3 ();
+		string _currentName = StringTable.GetString3 ();
+		string _currentPath = StringTable.GetString3 ();
+		string _mboxPath = StringTable.GetString3 ();
 		public bool Connected {
-			get { return _isResult; }
-			set { _isResult = value; }
+			get { return _connected; }
+			set { _connected = value; }
 		}
 		public TreeView FolderTree {
 			get { return _view; }
@@ -61,7 +61,7 @@ namespace MailImport
 		BackgroundWorker worker;
 		string _statusText;
 		int prog = 0;
-		bool fPack = false;
+		bool isRunning = false;
 		bool stop = false;
 		bool isCancelled = false;
 		Aspose.Email.Storage.Mbox.MboxrdStorageReader reader =null;
@@ -103,7 +103,7 @@ namespace MailImport
 		private Gtk.HBox hbox2;
 		private Gtk.Label label8;
 		private Gtk.Label label9;
-		private Gtk.Button buttonBox1;
+		private Gtk.Button btnConnect;
 		private Gtk.HSeparator hseparator5;
 		private Gtk.Image image1;
 		private Gtk.HSeparator hseparator6;
@@ -122,7 +122,7 @@ namespace MailImport
 		private Gtk.HButtonBox hbuttonbox1;
 		private Gtk.Button buttonCancel;
 		private Gtk.Label label11;
-		private Gtk.Button btnMigration;
+		private Gtk.Button btnClose;
 		public ExchangeService Service = new ExchangeService();
 
 		/// <summary>
@@ -225,16 +225,16 @@ namespace MailImport
 		/// With no items selected, this only changes the button label and returns immediately.
 		/// </summary>
 		public void StartExport() {					
-			btnMigration.Label = StringTable.GetString439();
+			btnClose.Label = StringTable.GetString439();
 			if(Items!=null && Items.Count>0)
 			{
-				this.buttonBox1.Sensitive =false;
+				this.btnConnect.Sensitive =false;
 				this.hboxTarget.Sensitive =false;
 				hboxUsername.Sensitive =false;
 				hboxPassword.Sensitive =false;
 				worker=	new BackgroundWorker ();
 				worker.DoWork +=new DoWorkEventHandler (RunExport);
-				worker.RunWorkerCompleted +=new RunWorkerCompletedEventHandler (Migrator3n_RunWorkerCompleted);
+				worker.RunWorkerCompleted +=new RunWorkerCompletedEventHandler (Worker_RunWorkerCompleted);
 				worker.WorkerReportsProgress = true;
 				worker.WorkerSupportsCancellation = true;
 				if(!worker.IsBusy)
@@ -252,17 +252,17 @@ namespace MailImport
 						{
 							StatusText = StatusText.Substring(0, 80);
 						}
-						if(_PrivatedestinationPath.Length > 80)
+						if(_currentPath.Length > 80)
 						{
-							_PrivatedestinationPath=_PrivatedestinationPath.Substring(0, 80);
+							_currentPath=_currentPath.Substring(0, 80);
 						}
-						if(_rootPath2.Length > 80)
+						if(_currentName.Length > 80)
 						{
-							_rootPath2=_rootPath2.Substring(0, 80);
+							_currentName=_currentName.Substring(0, 80);
 						}
 						lblInfo.Text = StatusText;
 					
-						lblPath.Text =_rootPath2;
+						lblPath.Text =_currentName;
 						progressbar1.Adjustment.Value = prog;
 					}
 					// Without this call no redraws or button clicks would be handled, and Cancel
@@ -271,30 +271,30 @@ namespace MailImport
 				}
 				// These controls are re-enabled only after the worker has finished, so the
 				// credentials and target cannot change in the middle of an import.
-				this.buttonBox1.Sensitive =true;
+				this.btnConnect.Sensitive =true;
 				this.hboxTarget.Sensitive =true;
 				hboxUsername.Sensitive =true;
 				hboxPassword.Sensitive =true;
-				btnMigration.Label = StringTable.GetString440();
+				btnClose.Label = StringTable.GetString440();
 				progressbar1.Adjustment.Value = 0;
 			}
 		}
 		/// <summary>
-		/// fPack is true only while the import runs. An exception is handed on, so the worker's
+		/// isRunning is true only while the import runs. An exception is handed on, so the worker's
 		/// completion reports the failure.
 		/// </summary>
 		public void RunExport(object sender, DoWorkEventArgs e)
 		{
-			fPack = true;		
+			isRunning = true;		
 			try {
 				ReportProgress (0, 100, StringTable.GetString493 ());
 				if(Items!=null)
 					ImportMailboxes();
 			} catch {
-				fPack = false;
+				isRunning = false;
 				throw;
 			}
-			fPack = false;
+			isRunning = false;
 		}
 		/// <summary>
 		/// Deletes files first, then subfolders when recursive is set, then the folder itself.
@@ -993,8 +993,7 @@ namespace MailImport
 						_ParentTASKSFolder = Microsoft.Exchange.WebServices.Data.Folder.Bind(Service, WellKnownFolderName.Tasks);
 					}			
 					Microsoft.Exchange.WebServices.Data.Task temp = new Microsoft.Exchange.WebServices.Data.Task(Service);
-					Aspose.Email.Mapi.MapiTask mapiTask=new Aspose.Email.Mapi.MapiTask();
-					mapiTask = (Aspose.Email.Mapi.MapiTask)item.ToMapiMessageItem();	
+					Aspose.Email.Mapi.MapiTask mapiTask = (Aspose.Email.Mapi.MapiTask)item.ToMapiMessageItem();	
 					try
 					{
 						
@@ -1130,7 +1129,6 @@ namespace MailImport
 					} catch (Exception)
 					{
 					}
-					temp=null;
 				}
 				catch(Exception)
 				{
@@ -1149,7 +1147,7 @@ namespace MailImport
 			{
 				System.IO.Directory.CreateDirectory(OutputDirectory);
 			}
-			string ostPath=StringTable.GetString549();
+			string rootFolder=StringTable.GetString549();
 			if(Items!=null)
 			{
 			foreach(ImportItem item in Items)
@@ -1160,16 +1158,16 @@ namespace MailImport
 						{
 							break;
 						}
-				_PrivatedestinationPath=_PrivatedestinationPath2=item.GetFilePath() ;
+				_currentPath=_mboxPath=item.GetFilePath() ;
 				try
 				{
 						string tarPath= item.GetFileName() ;
 						// The first item value is opened as an mbox archive. The second value
 						// becomes the target folder path.
-						this.reader = new Aspose.Email.Storage.Mbox.MboxrdStorageReader(_PrivatedestinationPath2, true);
+						this.reader = new Aspose.Email.Storage.Mbox.MboxrdStorageReader(_mboxPath, true);
 						if(this.reader !=null)
 						{
-							_rootPath2 = tarPath;
+							_currentName = tarPath;
 							
 							// Clears the temporary files left from the previous archive before
 							// importing this one. Failures inside DeleteDirectory are swallowed,
@@ -1181,11 +1179,11 @@ namespace MailImport
 							this.stop=false;
 							try
 							{
-									string boxName = CombinePath(ostPath, tarPath);
+									string boxName = CombinePath(rootFolder, tarPath);
 									// A null result here means no message from this archive is
 									// saved, because the check below needs _ParentFolder.
 									_ParentFolder = setDestinationFolder(boxName, StringTable.GetString3());
-									int totalitem = (int) reader.GetTotalItemsCount();
+									int totalitem = reader.GetTotalItemsCount();
 									// Each pass reads the next message from the archive in order,
 									// so ii counts the messages read, one a pass.
 									for (int ii = 0; ii < totalitem; ii++)
@@ -1231,12 +1229,12 @@ namespace MailImport
 		/// Runs after the worker finishes and sets the final status text. Any exception here is
 		/// sent to ReportProgress with count 0, so only the message changes.
 		/// </summary>
-		void Migrator3n_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)	
+		void Worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)	
 		{
 			try {
 
 
-			fPack = false;
+			isRunning = false;
 
 			if (e.Cancelled) {
 				StatusText = StringTable.GetString441 ();
@@ -1249,7 +1247,7 @@ namespace MailImport
 				lblInfo.Text = StringTable.GetString443 ();
 			}
 			lblPath.Text =StringTable.GetString3();
-				btnMigration.Label = StringTable.GetString440();
+				btnClose.Label = StringTable.GetString440();
 			}
 			catch(Exception ex) {
 				ReportProgress(0,0,ex.Message);
@@ -1271,23 +1269,22 @@ namespace MailImport
 			// thread.
 			StatusText = msg;
 		}
-		private void AttemptExchangeConnection(string userName, string password,string boxName,string otpUrl)
+		private void AttemptExchangeConnection(string userName, string password,string serverVersion,string serverAddress)
 		{
 			this._userName=userName;
 			this._password=password;
-			_url=boxName;
-			_advUrl=otpUrl;
+			_serverVersion=serverVersion;
+			_serverAddress=serverAddress;
 			Connected = false;
 			// _message is cleared before the thread starts, so a leftover error from an earlier
 			// attempt cannot end the wait at once.
 			this._message =StringTable.GetString3 ();
-			Thread thetest = new Thread(new ThreadStart(AttemptExchangeConnection));
-			thetest.Start();
+			new Thread(new ThreadStart(AttemptExchangeConnection)).Start();
 			// This holds the GTK thread in 50 ms steps, handling the pending events between them so
 			// the dialog keeps redrawing; the connect button is off meanwhile. It ends only when the
 			// connection thread sets Connected or leaves an error text in _message; if neither
 			// happens, it never ends.
-			buttonBox1.Sensitive = false;
+			btnConnect.Sensitive = false;
 			while(!Connected)
 			{
 				if(!string.IsNullOrEmpty(this._message))
@@ -1300,7 +1297,7 @@ namespace MailImport
 				}
 				Thread.Sleep(50);
 			}
-			buttonBox1.Sensitive = true;
+			btnConnect.Sensitive = true;
 		}
 		private void AttemptExchangeConnection()
 		{
@@ -1309,14 +1306,14 @@ namespace MailImport
 					// Service is null while the connection attempt runs. Code that checks Service
 					// != null treats the connection as absent until a new service is assigned.
 					Service = null;
-					Connected = this.AttemptExchangeConnection(this._userName,this._password,this._advUrl);
+					Connected = this.AttemptExchangeConnection(this._userName,this._password,this._serverAddress);
 					
 				}
 			catch
 				{
 				}
 		}
-		private bool AttemptExchangeConnection(string userName, string password, string otpUrl)
+		private bool AttemptExchangeConnection(string userName, string password, string serverAddress)
 		{
 			Connected = false;
 			try
@@ -1327,7 +1324,6 @@ namespace MailImport
 						Service = new ExchangeService();
 						Service.Credentials = new WebCredentials(userName, password);
 						Service.Url = new Uri(StringTable.GetString550());
-						Microsoft.Exchange.WebServices.Data.Mailbox mbox = new Microsoft.Exchange.WebServices.Data.Mailbox(userName);
 						
 						try
 							{
@@ -1347,17 +1343,16 @@ namespace MailImport
 					}
 					else
 					{
-						Microsoft.Exchange.WebServices.Data.ExchangeVersion ev = GetExchangeVersion(_url);
+						Microsoft.Exchange.WebServices.Data.ExchangeVersion ev = GetExchangeVersion(_serverVersion);
 						Service = new ExchangeService(ev);
 						Service.UseDefaultCredentials = false;
 						Service.Credentials = new WebCredentials(userName, password);
-						Service.Url = new Uri(StringTable.GetString551()  + otpUrl + StringTable.GetString552());
-						Microsoft.Exchange.WebServices.Data.Mailbox mbox = new Microsoft.Exchange.WebServices.Data.Mailbox(userName);
+						Service.Url = new Uri(StringTable.GetString551()  + serverAddress + StringTable.GetString552());
 						
 						try 
 							{
 								View = new FolderView(int.MaxValue);
-								FindFoldersResults folders = Service.FindFolders(WellKnownFolderName.MsgFolderRoot, View);
+								Service.FindFolders(WellKnownFolderName.MsgFolderRoot, View);
 								Connected = true;
 							}
 						catch (Exception ex)

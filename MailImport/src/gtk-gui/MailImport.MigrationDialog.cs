@@ -79,9 +79,9 @@ namespace MailImport
 			this.hbox2.PackStart(this.label8, true, true, 0);
 			this.label9 = new Gtk.Label();
 			this.hbox2.PackStart(this.label9, false, false, 0);
-			this.buttonBox1 = new Gtk.Button(Mono.Unix.Catalog.GetString(StringTable.GetString190()));
-			this.buttonBox1.CanFocus = true;
-			this.hbox2.PackStart(this.buttonBox1, false, false, 0);
+			this.btnConnect = new Gtk.Button(Mono.Unix.Catalog.GetString(StringTable.GetString190()));
+			this.btnConnect.CanFocus = true;
+			this.hbox2.PackStart(this.btnConnect, false, false, 0);
 			this.vbox2.PackStart(this.hbox2, false, false, 0);
 			this.hseparator5 = new Gtk.HSeparator();
 			this.vbox2.PackStart(this.hseparator5, false, false, 0);
@@ -125,17 +125,17 @@ namespace MailImport
 			this.hbuttonbox1.PackStart(this.buttonCancel, false, false, 0);
 			this.label11 = new Gtk.Label();
 			this.hbuttonbox1.PackStart(this.label11, false, false, 0);
-			this.btnMigration = new Gtk.Button(Mono.Unix.Catalog.GetString(StringTable.GetString440()));
-			this.btnMigration.CanFocus = true;
-			this.hbuttonbox1.PackStart(this.btnMigration, false, false, 0);
+			this.btnClose = new Gtk.Button(Mono.Unix.Catalog.GetString(StringTable.GetString440()));
+			this.btnClose.CanFocus = true;
+			this.hbuttonbox1.PackStart(this.btnClose, false, false, 0);
 			if ((this.Child != null))
 			{
 				this.Child.ShowAll();
 			}
 			this.DefaultWidth = 560;
-			this.buttonBox1.Clicked += new System.EventHandler(this.OnConnectClicked);
+			this.btnConnect.Clicked += new System.EventHandler(this.OnConnectClicked);
 			this.buttonCancel.Clicked += new System.EventHandler(this.OnCancelClicked);
-			this.btnMigration.Clicked += new System.EventHandler(this.OnCloseClicked);
+			this.btnClose.Clicked += new System.EventHandler(this.OnCloseClicked);
 		}
 	}
 }
