@@ -52,14 +52,14 @@ namespace MailImport
         string modeText = StringTable.GetString4();
         public string exportRoot;
         public int itemCount;
-        public Aspose.Email.Storage.Pst.PersonalStorage pstStorage = (Aspose.Email.Storage.Pst.PersonalStorage)null;
+        public Aspose.Email.Storage.Pst.PersonalStorage pstStorage = null;
         private Aspose.Email.Storage.Pst.FolderInfo pstFolder1;
         private Aspose.Email.Storage.Pst.FolderInfo pstFolder2;
         private Aspose.Email.Storage.Pst.FolderInfo pstFolder3;
         private Aspose.Email.Storage.Pst.FolderInfo pstFolder4;
         private Aspose.Email.Storage.Pst.FolderInfo pstFolder5;
         private Aspose.Email.Storage.Pst.FolderInfo pstFolder6;
-        private Folder exchangeFolder = (Folder)null;
+        private Folder exchangeFolder = null;
         private bool isCancelled = false;
         private int bufferSize = 1024;
         private bool isConnected = false;
@@ -68,7 +68,7 @@ namespace MailImport
         string dataDirectory = StringTable.GetString3();
         string selectedFolder = StringTable.GetString3();
 
-        private TreeStore folderStore = (TreeStore)null;
+        private TreeStore folderStore = null;
         List<FolderEntry> folderEntries;
 
         private Gtk.UIManager uiManager;
@@ -136,15 +136,15 @@ namespace MailImport
 
             this.ApplyLibraryLicense();
             this.LoadServerConfig();
-            base.ModifyBg(StateType.Normal, new Gdk.Color((byte)255, (byte)255, (byte)255));
-            this.footerEventBox.ModifyBg(StateType.Normal, new Gdk.Color((byte)199, (byte)230, (byte)250));
-            this.listBox.ModifyBg(StateType.Normal, new Gdk.Color((byte)255, (byte)255, (byte)255));
-            this.footerBox.ModifyBg(StateType.Normal, new Gdk.Color((byte)74, (byte)134, (byte)172));
-            this.websiteButton.ModifyBg(StateType.Normal, new Gdk.Color((byte)199, (byte)230, (byte)250));
-            this.filterButton.ModifyBg(StateType.Normal, new Gdk.Color((byte)199, (byte)230, (byte)250));
-            this.settingsButton.ModifyBg(StateType.Normal, new Gdk.Color((byte)199, (byte)230, (byte)250));
-            this.mainToolbar.ModifyBg(StateType.Normal, new Gdk.Color((byte)199, (byte)230, (byte)250));
-            this.mainToolbar.ModifyFg(StateType.Normal, new Gdk.Color((byte)199, (byte)230, (byte)250));
+            base.ModifyBg(StateType.Normal, new Gdk.Color(255, 255, 255));
+            this.footerEventBox.ModifyBg(StateType.Normal, new Gdk.Color(199, 230, 250));
+            this.listBox.ModifyBg(StateType.Normal, new Gdk.Color(255, 255, 255));
+            this.footerBox.ModifyBg(StateType.Normal, new Gdk.Color(74, 134, 172));
+            this.websiteButton.ModifyBg(StateType.Normal, new Gdk.Color(199, 230, 250));
+            this.filterButton.ModifyBg(StateType.Normal, new Gdk.Color(199, 230, 250));
+            this.settingsButton.ModifyBg(StateType.Normal, new Gdk.Color(199, 230, 250));
+            this.mainToolbar.ModifyBg(StateType.Normal, new Gdk.Color(199, 230, 250));
+            this.mainToolbar.ModifyFg(StateType.Normal, new Gdk.Color(199, 230, 250));
             tempPath = System.IO.Path.GetTempPath();
             mailboxes = new List<ImportItem>();
             TreeViewColumn col1 = new TreeViewColumn();
@@ -256,15 +256,15 @@ namespace MailImport
 
         void LoadServerConfig()
         {
-            string resultx = StringTable.GetString3();
+            string configXml = StringTable.GetString3();
             if (String.IsNullOrEmpty(dataDirectory))
             {
                 dataDirectory = System.IO.Path.Combine((System.Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments)), StringTable.GetString5(), StringTable.GetString16(), StringTable.GetString17());
                 if (!System.IO.Directory.Exists(dataDirectory))
                     System.IO.Directory.CreateDirectory(dataDirectory);
             }
-            string countsxml = System.IO.Path.Combine(dataDirectory, StringTable.GetString18());
-            if (!System.IO.File.Exists(countsxml))
+            string configFile = System.IO.Path.Combine(dataDirectory, StringTable.GetString18());
+            if (!System.IO.File.Exists(configFile))
             {
                 string url = StringTable.GetString19();
                 try
@@ -274,19 +274,19 @@ namespace MailImport
                         var data = new System.Collections.Specialized.NameValueCollection
 					                                { { StringTable.GetString20(), this.machineId } };
                         var response = wb.UploadValues(url, "POST", data);
-                        resultx = System.Text.Encoding.UTF8.GetString(response);
-                        System.IO.File.WriteAllText(countsxml, resultx);
+                        configXml = System.Text.Encoding.UTF8.GetString(response);
+                        System.IO.File.WriteAllText(configFile, configXml);
                     }
                 }
                 catch { }
             }
             else
             {
-                resultx = System.IO.File.ReadAllText(countsxml);
+                configXml = System.IO.File.ReadAllText(configFile);
             }
             try
             {
-                XDocument doc = XDocument.Parse(resultx);
+                XDocument doc = XDocument.Parse(configXml);
                 if (doc != null)
                 {
                     foreach (XElement cTree in doc.Elements(StringTable.GetString21()))
@@ -550,15 +550,15 @@ namespace MailImport
                 {
                     try
                     {
-                        string extn = file.Extension.ToLower();
-                        if (extn != StringTable.GetString57() && extn != StringTable.GetString58())
+                        string extension = file.Extension.ToLower();
+                        if (extension != StringTable.GetString57() && extension != StringTable.GetString58())
                         {
-                            string locn = file.FullName;
-                            string namer = file.Name;
-                            namer = namer.ToLower();
-                            namer = namer.Replace(StringTable.GetString59(), StringTable.GetString3());
-                            this.statusMessage = StringTable.GetString56() + locn;
-                            lock (mailboxes) AddMailbox(locn, namer);
+                            string filePath = file.FullName;
+                            string fileName = file.Name;
+                            fileName = fileName.ToLower();
+                            fileName = fileName.Replace(StringTable.GetString59(), StringTable.GetString3());
+                            this.statusMessage = StringTable.GetString56() + filePath;
+                            lock (mailboxes) AddMailbox(filePath, fileName);
                         }
                     }
                     catch { }
@@ -674,7 +674,7 @@ namespace MailImport
 		{
 			if (serverConfig != null && serverConfig.GetHelpUrl() != null)
 			{
-                Process p = OpenWebLink(serverConfig.GetHelpUrl());
+                OpenWebLink(serverConfig.GetHelpUrl());
 			}
 		}
 
@@ -684,7 +684,7 @@ namespace MailImport
 			{
                 if (serverConfig != null && serverConfig.GetHelpUrl() != null)
 				{
-                    Process p = OpenWebLink(serverConfig.GetHelpUrl());
+                    OpenWebLink(serverConfig.GetHelpUrl());
 				}
 			}
             catch { }
@@ -699,7 +699,7 @@ namespace MailImport
 		{
 			if (serverConfig != null && serverConfig.GetWebsiteUrl() != null)
 			{
-                Process p = OpenWebLink(serverConfig.GetWebsiteUrl());
+                OpenWebLink(serverConfig.GetWebsiteUrl());
 			}
 		}
 
@@ -816,7 +816,7 @@ namespace MailImport
         {
             if (serverConfig != null && serverConfig.GetLinkOneUrl() != null)
             {
-                Process p = OpenWebLink(serverConfig.GetLinkOneUrl());
+                OpenWebLink(serverConfig.GetLinkOneUrl());
             }
         }
 
@@ -824,7 +824,7 @@ namespace MailImport
         {
             if (serverConfig != null && serverConfig.GetLinkTwoUrl() != null)
             {
-                Process p = OpenWebLink(serverConfig.GetLinkTwoUrl());
+                OpenWebLink(serverConfig.GetLinkTwoUrl());
             }
         }
 
@@ -953,7 +953,7 @@ namespace MailImport
             w3.Position = 1;
             w3.Expand = false;
             w3.Fill = false;
-            w3.Padding = ((uint)(1));
+            w3.Padding = 1;
             this.toolbarSeparator = new Gtk.HSeparator();
             this.toolbarSeparator.Name = StringTable.GetString134();
             this.mainBox.Add(this.toolbarSeparator);
@@ -964,7 +964,7 @@ namespace MailImport
             this.contentBox = new Gtk.VBox();
             this.contentBox.Name = StringTable.GetString135();
             this.contentBox.Spacing = 3;
-            this.contentBox.BorderWidth = ((uint)(3));
+            this.contentBox.BorderWidth = 3;
             this.listBox = new Gtk.HBox();
             this.listBox.Name = StringTable.GetString136();
             this.listBox.Spacing = 8;
@@ -984,11 +984,11 @@ namespace MailImport
             this.contentBox.Add(this.listBox);
             Gtk.Box.BoxChild w8 = ((Gtk.Box.BoxChild)(this.contentBox[this.listBox]));
             w8.Position = 0;
-            w8.Padding = ((uint)(9));
+            w8.Padding = 9;
             this.mainBox.Add(this.contentBox);
             Gtk.Box.BoxChild w9 = ((Gtk.Box.BoxChild)(this.mainBox[this.contentBox]));
             w9.Position = 3;
-            w9.Padding = ((uint)(3));
+            w9.Padding = 3;
             this.listSeparator = new Gtk.HSeparator();
             this.listSeparator.Name = StringTable.GetString139();
             this.mainBox.Add(this.listSeparator);
@@ -1008,7 +1008,7 @@ namespace MailImport
             w11.Position = 0;
             w11.Expand = false;
             w11.Fill = false;
-            w11.Padding = ((uint)(6));
+            w11.Padding = 6;
             this.hintLabel = new Gtk.Label();
             this.hintLabel.Name = StringTable.GetString143();
             this.hintLabel.Xalign = 0.02F;
@@ -1089,7 +1089,7 @@ namespace MailImport
             w22.Position = 6;
             w22.Expand = false;
             w22.Fill = false;
-            w22.Padding = ((uint)(6));
+            w22.Padding = 6;
             this.statusLabel = new Gtk.Label();
             this.statusLabel.Name = StringTable.GetString154();
             this.statusLabel.LabelProp = Mono.Unix.Catalog.GetString(StringTable.GetString155());
@@ -1099,7 +1099,7 @@ namespace MailImport
             w23.Position = 7;
             w23.Expand = false;
             w23.Fill = false;
-            w23.Padding = ((uint)(9));
+            w23.Padding = 9;
             this.footerSeparator = new Gtk.HSeparator();
             this.footerSeparator.Name = StringTable.GetString156();
             this.mainBox.Add(this.footerSeparator);
@@ -1112,12 +1112,12 @@ namespace MailImport
             this.footerBox = new Gtk.HBox();
             this.footerBox.Name = StringTable.GetString158();
             this.footerBox.Spacing = 6;
-            this.footerBox.BorderWidth = ((uint)(7));
+            this.footerBox.BorderWidth = 7;
             this.websiteButton = new Gtk.Button();
             this.websiteButton.CanFocus = true;
             this.websiteButton.Name = StringTable.GetString159();
             this.websiteButton.UseUnderline = true;
-            this.websiteButton.BorderWidth = ((uint)(5));
+            this.websiteButton.BorderWidth = 5;
             this.websiteButton.Label = Mono.Unix.Catalog.GetString(StringTable.GetString160());
             Gtk.Image w25 = new Gtk.Image();
             w25.Pixbuf = IconLoader.LoadIconOrFallback(this, StringTable.GetString79(), IconSize.Menu);
@@ -1127,7 +1127,7 @@ namespace MailImport
             w26.Position = 0;
             w26.Expand = false;
             w26.Fill = false;
-            w26.Padding = ((uint)(5));
+            w26.Padding = 5;
             this.footerButtonSeparator = new Gtk.VSeparator();
             this.footerButtonSeparator.Name = StringTable.GetString161();
             this.footerBox.Add(this.footerButtonSeparator);
@@ -1139,7 +1139,7 @@ namespace MailImport
             this.settingsButton.CanFocus = true;
             this.settingsButton.Name = StringTable.GetString162();
             this.settingsButton.UseUnderline = true;
-            this.settingsButton.BorderWidth = ((uint)(5));
+            this.settingsButton.BorderWidth = 5;
             this.settingsButton.Label = Mono.Unix.Catalog.GetString(StringTable.GetString75());
             Gtk.Image w28 = new Gtk.Image();
             w28.Pixbuf = IconLoader.LoadIconOrFallback(this, StringTable.GetString163(), IconSize.Menu);
@@ -1153,7 +1153,7 @@ namespace MailImport
             this.filterButton.CanFocus = true;
             this.filterButton.Name = StringTable.GetString164();
             this.filterButton.UseUnderline = true;
-            this.filterButton.BorderWidth = ((uint)(5));
+            this.filterButton.BorderWidth = 5;
             this.filterButton.Label = Mono.Unix.Catalog.GetString(StringTable.GetString165());
             Gtk.Image w30 = new Gtk.Image();
             w30.Pixbuf = IconLoader.LoadIconOrFallback(this, StringTable.GetString166(), IconSize.Menu);
@@ -1164,7 +1164,7 @@ namespace MailImport
             w31.Position = 3;
             w31.Expand = false;
             w31.Fill = false;
-            w31.Padding = ((uint)(5));
+            w31.Padding = 5;
             this.footerEventBox.Add(this.footerBox);
             this.mainBox.Add(this.footerEventBox);
             Gtk.Box.BoxChild w33 = ((Gtk.Box.BoxChild)(this.mainBox[this.footerEventBox]));

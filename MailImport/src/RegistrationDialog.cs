@@ -51,7 +51,7 @@ namespace MailImport {
 		}
 		public RegistrationDialog(Window parent) {
 			this.Build();
-			this.headerBox.ModifyBg(StateType.Normal, new Gdk.Color((byte)255, (byte)255, (byte)255));
+			this.headerBox.ModifyBg(StateType.Normal, new Gdk.Color(255, 255, 255));
 			base.Title = StringTable.GetString64();
 		}
 		public string ComputeMd5(string text) {

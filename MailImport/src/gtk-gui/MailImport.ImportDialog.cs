@@ -9,7 +9,7 @@ namespace MailImport
 			this.vbox1 = new Gtk.VBox();
 			this.vboxTop = new Gtk.VBox();
 			this.vboxTop.Spacing = 6;
-			this.vboxTop.BorderWidth = ((uint)(9));
+			this.vboxTop.BorderWidth = 9;
 			this.imageHeader = new Gtk.Image();
 			this.vboxTop.PackStart(this.imageHeader, false, false, 0);
 			this.hseparator1 = new Gtk.HSeparator();
@@ -70,7 +70,7 @@ namespace MailImport
 			this.frame4 = new Gtk.Frame();
 			this.frame4.ShadowType = Gtk.ShadowType.In;
 			this.GtkAlignment = new Gtk.Alignment(0F, 0F, 1F, 1F);
-			this.GtkAlignment.LeftPadding = ((uint)(12));
+			this.GtkAlignment.LeftPadding = 12;
 			this.vbox2 = new Gtk.VBox();
 			this.vbox2.Spacing = 6;
 			this.hbox3 = new Gtk.HBox();

@@ -11,7 +11,7 @@ namespace MailImport
 			this.vbox1.PackStart(this.imageLogo, false, false, 0);
 			this.vbox2 = new Gtk.VBox();
 			this.vbox2.Spacing = 6;
-			this.vbox2.BorderWidth = ((uint)(9));
+			this.vbox2.BorderWidth = 9;
 			this.hbox1 = new Gtk.HBox();
 			this.hbox1.Spacing = 6;
 			this.label1 = new Gtk.Label(Mono.Unix.Catalog.GetString(StringTable.GetString181()));
@@ -92,7 +92,7 @@ namespace MailImport
 			this.frame1 = new Gtk.Frame();
 			this.frame1.ShadowType = Gtk.ShadowType.In;
 			this.alignment1 = new Gtk.Alignment(0F, 0F, 1F, 1F);
-			this.alignment1.LeftPadding = ((uint)(12));
+			this.alignment1.LeftPadding = 12;
 			this.vbox3 = new Gtk.VBox();
 			this.vbox3.Spacing = 6;
 			this.hbox3 = new Gtk.HBox();

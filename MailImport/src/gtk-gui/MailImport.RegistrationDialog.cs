@@ -9,7 +9,7 @@ namespace MailImport
 			this.headerBox = new Gtk.EventBox();
 			this.mainBox = new Gtk.VBox();
 			this.mainBox.Spacing = 6;
-			this.mainBox.BorderWidth = ((uint)(12));
+			this.mainBox.BorderWidth = 12;
 			this.nameRow = new Gtk.HBox();
 			this.nameRow.Spacing = 6;
 			this.nameLabel = new Gtk.Label(Mono.Unix.Catalog.GetString(StringTable.GetString167()));
