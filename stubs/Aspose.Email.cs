@@ -230,12 +230,13 @@ namespace Aspose.Email.Mapi
 
 namespace Aspose.Email.Clients
 {
+	// The library's own values.
 	public enum SecurityOptions
 	{
-		None,
-		SSLExplicit,
-		SSLImplicit,
-		Auto
+		None = 1,
+		SSLExplicit = 2,
+		SSLImplicit = 4,
+		Auto = 7
 	}
 }
 

@@ -584,7 +584,7 @@ namespace MailImport
 					{
 						if (security_type == StringTable.GetString605())
 						{
-							this.GetImapClient().SecurityOptions = (SecurityOptions)4;
+							this.GetImapClient().SecurityOptions = SecurityOptions.SSLImplicit;
 						}
 						else
 						{
