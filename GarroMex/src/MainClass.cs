@@ -15,7 +15,7 @@ namespace GarroMex
             AppLuncher app = new AppLuncher();
             // GetFullPath normalizes the app's base directory into an absolute path for the
             // loader.
-            string basePath = Path.GetFullPath($"{AppContext.BaseDirectory}");
+            string basePath = Path.GetFullPath(AppContext.BaseDirectory);
             app.LoadApp(basePath);
         }
     }
